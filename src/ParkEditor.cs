@@ -103,7 +103,7 @@ public class ParkEditor : MonoBehaviour {
     public void Init() {
         jibList = GetComponent<JibList>();
 
-        if (DB.instance.gameMode == DB.GameMode.SINGLE) {
+        if (DB.instance.gameMode == DB.GameMode.MYPARK) {
             if (System.IO.File.Exists(DB.instance.GetParkJsonPath())) {
                 string jsonMy = System.IO.File.ReadAllText(DB.instance.GetParkJsonPath());
                 DB.instance.dbJib.JsonParkMy = jsonMy;
@@ -171,7 +171,7 @@ public class ParkEditor : MonoBehaviour {
                 SelectTransform = pendingWarp;
                 pendingWarp = null;
             } else {
-                if (DB.instance.gameMode == DB.GameMode.SINGLE) {
+                if (DB.instance.gameMode == DB.GameMode.MYPARK) {
                     // A piece out of stock or over NumJibMax is dropped. isSkipDeploy then forces
                     // a re-save so the stored layout matches what was really placed.
                     if ((DB.instance.dbJib.GetStockInfo (z.a).Remain <= 0) || (jibList.GetJibsCount () >= NumJibMax)) {
@@ -350,7 +350,7 @@ public class ParkEditor : MonoBehaviour {
         SelectTransform = jib.transform;
         SelectIdp = idp;
 
-        if (DB.instance.gameMode == DB.GameMode.SINGLE) {
+        if (DB.instance.gameMode == DB.GameMode.MYPARK) {
             DB.instance.dbJib.DecrementUnlockJib(idp);
         }
 

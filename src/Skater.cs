@@ -82,7 +82,7 @@ public class Skater : MonoBehaviour {
 			skai = GetComponent<SkaterAI>();
 			skai.Init();
 			if (DB.instance.gameMode != DB.GameMode.BATTLE) {
-				if (DB.instance.gameMode == DB.GameMode.FREE) {
+				if (DB.instance.gameMode == DB.GameMode.MYPARK) {
 					skai.SetAvatarRandom();
 					queueBotAir = DB.instance.dbTrick.queueTrickA;
 				} else if (DB.instance.gameMode == DB.GameMode.OTHERPARK) {
@@ -408,7 +408,7 @@ public class Skater : MonoBehaviour {
 			IsNollie = trickInfo.Type == TrickInfo.TrickType.NOLLIE;
 			skst.ToState(SkaterState.State.CROUCH, false);
 			if (!IsAi) {
-				if (Rigi.velocity.magnitude < 12f && cameraController.mode == CameraController.ModeCamera.FOLLOW) {
+				if (Rigi.velocity.magnitude < 12f && cameraController.mode == CameraController.ModeCamera.SKATE) {
 					Rigi.velocity = Rigi.velocity * 1.08f;
 				}
 			}

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Lean.Gui;
 
 public class SkaterAI : MonoBehaviour
 {
@@ -654,7 +653,7 @@ public class SkaterAI : MonoBehaviour
 			cntStopping = 0;
 		}
 
-		if (skater.grind.grindType != Grind.Type.NONE)
+		if (skater.grind.grindType != SkaterGrind.GrindType.NONE)
 		{
 			skater.VecPush = Vector2.zero;
 

@@ -34,12 +34,12 @@ public class UIEditTrick : MonoBehaviour
 
         btnNewTrick1.onClick.AddListener(() => 
         {
-            if (DB.instance.gameMode == GameMode.MYPARK) uiController.StartGacha(1);
+            if (DB.instance.gameMode == DB.GameMode.MYPARK) uiController.StartGacha(1);
             else uiController.dialog.PutDialogOk("MyPark以外では無効です");
         });
         btnNewTrick11.onClick.AddListener(() => 
         {
-            if (DB.instance.gameMode == GameMode.MYPARK) uiController.StartGacha(11);
+            if (DB.instance.gameMode == DB.GameMode.MYPARK) uiController.StartGacha(11);
             else uiController.dialog.PutDialogOk("MyPark以外では無効です");
         });
 

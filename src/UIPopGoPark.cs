@@ -95,7 +95,7 @@ public class UIPopGoPark : MonoBehaviour
                 } else {
                     uiController.dialog.PutDialogYesNo("This is my park.\nWould you like to go back to my park？");
                 }
-            } else if(DB.instance.gameMode == DB.GameMode.SKATE){
+            } else if(DB.instance.gameMode == DB.GameMode.MYPARK){
                 if(DB.instance.Lang == "ja"){
                     uiController.dialog.PutDialogOk("自分のパークです");
                 } else {

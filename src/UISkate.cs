@@ -233,7 +233,7 @@ public class UISkate : MonoBehaviour
 	/// </summary>
 	public void PutScore(bool isSmoots, float bonus, float score)
 	{
-		if (skater.grind.grindType != GrindBorder.GrindType.NONE) {
+		if (skater.grind.grindType != SkaterGrind.GrindType.NONE) {
 			return;
 		}
 		if (score == 0) {
