@@ -1,11 +1,36 @@
+using System.Collections.Generic;
+
 /// <summary>
 /// The park table (DB.instance.dbJib): the park files of the three parks and the stock of every
 /// park piece.
 /// </summary>
 public class DBJib {
 
-	// Fills the stock table (one JibStockInfo per piece id: 0.., 500..) from the piece data.
+	// Pieces 0..29 (plain shapes in three sizes) are free and unlimited; 30..58 are bought for 100
+	// coins, the warp 59 for 300, the lights 60..62 for 200, the big sets 500..511 for 500; a new
+	// player has one of each bought kind.
+	static readonly float[] sizes = new float[] { 1f, 2.5f, 5f };
+
+	Dictionary<int, JibStockInfo> stocks = new Dictionary<int, JibStockInfo> ();
+	Dictionary<int, int> unlocked = new Dictionary<int, int> ();
+	string jsonOther = "", jsonBattle = "";
+
+	// Fills the stock table (one JibStockInfo per piece id: 0..62, 500..511) from the piece data.
 	public DBJib () {
+		for (int id = 0; id <= 62; id++) {
+			if (id < 30) {
+				add (id, 0, 999, sizes[id % 3]);
+			} else {
+				add (id, id == 59 ? 300 : id > 59 ? 200 : 100, 1, 0);
+			}
+		}
+		for (int id = 500; id <= 511; id++) {
+			add (id, 500, 1, 0);
+		}
+	}
+
+	void add (int id, int cost, int stock, float size) {
+		stocks[id] = new JibStockInfo { IdPrefab = id, Cost = cost, Stock = stock, Remain = stock, Size = size };
 	}
 
 	// JSON (JibListForJson) of the player's own park, as saved by JibList.FileJson or read from
@@ -13,36 +38,107 @@ public class DBJib {
 	public string JsonParkMy = "";
 
 	// JSON of park parkID: 0 own (JsonParkMy), 1 the other user's park last fetched, 2 the battle
-	// park last fetched (by Connect.GetParkJson).
+	// park last fetched (by Connect.GetParkJson). The own park is then deployed again from nothing
+	// (ChangePark, AppearPark), so every piece of it is in stock again (ResetRemain).
 	public string GetJsonPark (int parkID) {
-		throw new System.NotImplementedException ();
+		if (parkID == 1) {
+			return jsonOther;
+		}
+		if (parkID == 2) {
+			return jsonBattle;
+		}
+		ResetRemain ();
+		return JsonParkMy;
 	}
 
 	// Stores a fetched park JSON as park parkID (1 or 2) (added: Connect.GetParkJson hands it in).
 	public void SetJsonPark (int parkID, string json) {
+		if (parkID == 1) {
+			jsonOther = json;
+		} else if (parkID == 2) {
+			jsonBattle = json;
+		}
 	}
 
 	// The stock of piece idp (never null: an unknown id gives Stock 999 and Cost 0).
 	public JibStockInfo GetStockInfo (int idp) {
-		throw new System.NotImplementedException ();
+		JibStockInfo s;
+		if (!stocks.TryGetValue (idp, out s)) {
+			s = new JibStockInfo { IdPrefab = idp, Cost = 0, Stock = 999, Remain = 999 };
+			stocks[idp] = s;
+		}
+		return s;
 	}
 
 	// One piece idp placed in the own park: Remain - 1 (not below 0; unlimited pieces unchanged).
 	public void DecrementUnlockJib (int idp) {
+		JibStockInfo s = GetStockInfo (idp);
+		if (s.Stock != 999 && s.Remain > 0) {
+			s.Remain--;
+		}
 	}
 
 	// One piece idp taken out of the own park: Remain + 1 (not above Stock).
 	public void IncrementUnlockJib (int idp) {
+		JibStockInfo s = GetStockInfo (idp);
+		if (s.Remain < s.Stock) {
+			s.Remain++;
+		}
 	}
 
 	// One more piece idp bought: Stock + 1 and Remain + 1 (added: DB.UnlockJibSave calls it).
 	public void UnlockJib (int idp) {
+		int n;
+		unlocked.TryGetValue (idp, out n);
+		setUnlocked (idp, n + 1);
 	}
 
-	// The bought pieces as a string, read by Connect to save and set by it at login (added).
+	// No piece is placed (added: a new deploy of the own park, a new scene): Remain = Stock.
+	public void ResetRemain () {
+		foreach (JibStockInfo s in stocks.Values) {
+			s.Remain = s.Stock;
+		}
+	}
+
+	// The bought pieces as a string, "id:count" comma separated, e.g. "31:2,500:1"; read by Connect
+	// to save and set by it at login (added).
 	public string StrUnlock {
-		get { throw new System.NotImplementedException (); }
-		set { }
+		get {
+			List<string> list = new List<string> ();
+			foreach (KeyValuePair<int, int> kv in unlocked) {
+				list.Add (kv.Key + ":" + kv.Value);
+			}
+			return string.Join (",", list);
+		}
+		set {
+			foreach (int id in new List<int> (unlocked.Keys)) {
+				setUnlocked (id, 0);
+			}
+			foreach (string s in (value ?? "").Split (',')) {
+				string[] p = s.Split (':');
+				int id, n;
+				if (p.Length == 2 && int.TryParse (p[0], out id) && int.TryParse (p[1], out n)) {
+					setUnlocked (id, n);
+				}
+			}
+		}
+	}
+
+	// Stock = the base stock + n bought; Remain moves by as much.
+	void setUnlocked (int idp, int n) {
+		JibStockInfo s = GetStockInfo (idp);
+		if (s.Stock == 999) {
+			return;
+		}
+		int old;
+		unlocked.TryGetValue (idp, out old);
+		s.Stock += n - old;
+		s.Remain += n - old;
+		if (n == 0) {
+			unlocked.Remove (idp);
+		} else {
+			unlocked[idp] = n;
+		}
 	}
 }
 

@@ -10,9 +10,10 @@ public class TrickInfo {
 
 	// Its index in DBTrick.TrickInfoes (999: the coffin).
 	public int ID;
-	// Shown name, e.g. "Kickflip".
+	// Shown name, e.g. "Kickflip" (a nollie trick carries the same name as its ollie twin).
 	public string Name;
-	// Animator state that SkaterState plays for it (Skater sets SkaterState.TrickName to it).
+	// Animator state that SkaterState plays for it (Skater sets SkaterState.TrickName to it): the
+	// name without spaces, shared by a trick and its nollie twin.
 	public string MotionName;
 	// Rarity 1..5.
 	public int Star;
@@ -20,8 +21,16 @@ public class TrickInfo {
 	public int Score;
 	public TrickType Type;
 
-	// Short type label for the trick list icon (UITrickBar), e.g. "AIR", "N", "GRIND".
+	// Short type label for the trick list icon (UITrickBar): "AIR", "N", "GRIND" ("" for OTHER).
 	public string GetTypeText () {
-		throw new System.NotImplementedException ();
+		switch (Type) {
+		case TrickType.AIR:
+			return "AIR";
+		case TrickType.NOLLIE:
+			return "N";
+		case TrickType.GRIND:
+			return "GRIND";
+		}
+		return "";
 	}
 }
