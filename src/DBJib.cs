@@ -86,11 +86,12 @@ public class DBJib {
 		}
 	}
 
-	// One more piece idp bought: Stock + 1 and Remain + 1 (added: DB.UnlockJibSave calls it).
-	public void UnlockJib (int idp) {
-		int n;
-		unlocked.TryGetValue (idp, out n);
-		setUnlocked (idp, n + 1);
+	// n more of piece idp bought: Stock + n and Remain + n (added: DB.UnlockJibSave calls it, with
+	// n = -1 when the purchase could not be saved).
+	public void UnlockJib (int idp, int n = 1) {
+		int old;
+		unlocked.TryGetValue (idp, out old);
+		setUnlocked (idp, old + n);
 	}
 
 	// No piece is placed (added: a new deploy of the own park, a new scene): Remain = Stock.

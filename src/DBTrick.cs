@@ -215,14 +215,14 @@ public class DBTrick {
 	// each 5-star 0.33%, 4-star 0.55%, others 0.85% (weights, so the table's rates sum to 100%);
 	// fills GachaResults; adds each to Tricks (new: 1, owned: one more step); pays with
 	// DB.PayX(cost, true, ...), which saves them, and then calls onSuccess or onFailed (nothing
-	// kept on failure).
+	// kept on failure: each drawn trick one step back).
 	public void GetGachaResult (int len, int cost, Action onSuccess, Action onFailed) {
-		int[] before = (int[])Tricks.Clone ();
 		float total = 0;
 		for (int i = 0; i < GachaEnd; i++) {
 			total += rate (TrickInfoes[i]);
 		}
-		GachaResults = new List<int> ();
+		List<int> drawn = new List<int> ();
+		GachaResults = drawn;
 		for (int k = 0; k < len; k++) {
 			float r = UnityEngine.Random.value * total;
 			int id = GachaEnd - 1;
@@ -233,7 +233,7 @@ public class DBTrick {
 					break;
 				}
 			}
-			GachaResults.Add (id);
+			drawn.Add (id);
 			int n = Tricks[id];
 			Tricks[id] = n == 0 ? 1 : n > 0 ? n + 1 : n - 1;
 		}
@@ -243,7 +243,9 @@ public class DBTrick {
 				onSuccess ();
 			}
 		}, () => {
-			Tricks = before;
+			foreach (int id in drawn) {
+				Tricks[id] -= Math.Sign (Tricks[id]);
+			}
 			if (onFailed != null) {
 				onFailed ();
 			}
