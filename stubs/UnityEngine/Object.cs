@@ -40,6 +40,13 @@ namespace UnityEngine {
 			if (go != null) go.transform.root.gameObject.keep = true;
 		}
 
+		// The components of type T on active scene objects, in creation order.
+		public static T[] FindObjectsOfType<T>() where T : Object {
+			var l = new List<T>();
+			foreach (Component c in Engine.Live<Component>()) if (c is T && c.go.activeInHierarchy) l.Add((T)(Object)c);
+			return l.ToArray();
+		}
+
 		public static T Instantiate<T>(T original) where T : Object { return Clone(original, null, false, null); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
 		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
