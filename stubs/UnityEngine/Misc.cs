@@ -152,6 +152,9 @@ namespace UnityEngine {
 			png = data;
 			return true;
 		}
+		// A capture reads nothing: no renderer is rebuilt, the texture stays blank.
+		public void ReadPixels(Rect source, int destX, int destY) { }
+		public void Apply() { }
 		public byte[] EncodeToPNG() {
 			if (png != null) return png;
 			var raw = new MemoryStream();
@@ -185,7 +188,16 @@ namespace UnityEngine {
 		}
 	}
 
-	public class Sprite : Object { }
+	public struct Rect {
+		public float x, y, width, height;
+		public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
+	}
+
+	public class Sprite : Object {
+		public Texture2D texture { get; private set; }
+		public Rect rect { get; private set; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+	}
 
 	public class Material : Object {
 		public Color color = Color.white;
