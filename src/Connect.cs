@@ -246,12 +246,13 @@ public class Connect : MonoBehaviour {
 	}
 
 	// Records a visit to DB.CurrentParkOwnerName's park with the player's wear and trick string,
-	// sharing ex EX with the owner (1 on arrival, then each EX gain there).
+	// sharing ex EX with the owner (1 on arrival, then each EX gain there). The server takes the
+	// name, wear and tricks from the player's saved values.
 	public void Visit (int ex) {
 		if (visitKey == null) {
 			visitKey = Guid.NewGuid ().ToString ("N");
 		}
-		WWWForm form = userForm ();
+		WWWForm form = idForm ();
 		form.AddField ("owner", DB.instance.CurrentParkOwnerName);
 		form.AddField ("visit", visitKey);
 		form.AddField ("ex", ex);
