@@ -90,7 +90,8 @@ public class Connect : MonoBehaviour {
 
 	// Coroutine started by ProgressManager while DB.UserID is empty: logs in with the ID kept in
 	// ZDatabase, or registers a new user and keeps its ID; loads the user's values into DB (UserID,
-	// names, coins, EX, X, stamina, wear, tricks, unlocked pieces, rank history, visitors, time gap);
+	// names, coins, EX, X, stamina (first start only), wear, tricks, unlocked pieces, rank history,
+	// visitors, time gap);
 	// then ActionSuccessLogin or ActionFailedLogin.
 	public IEnumerator AutoLogin () {
 		string id = ZDatabase.Get (KeyUserID);
@@ -108,7 +109,7 @@ public class Connect : MonoBehaviour {
 			if (isNew) {
 				ZDatabase.Set (KeyUserID, data.user.UserID);
 			}
-			setLogin (data);
+			setLogin (data, isNew);
 			if (ActionSuccessLogin != null) {
 				ActionSuccessLogin ();
 			}
@@ -340,7 +341,9 @@ public class Connect : MonoBehaviour {
 		return p;
 	}
 
-	void setLogin (LoginData data) {
+	// Stamina changes every few seconds of riding and is kept locally by DB (not saved each time),
+	// so only a first start takes it from the server.
+	void setLogin (LoginData data, bool isNew) {
 		DB db = DB.instance;
 		UserParams p = data.user;
 		db.UserDisplayName = p.UserDisplayName;
@@ -348,7 +351,9 @@ public class Connect : MonoBehaviour {
 		db.CurrentEx = p.CurrentEx;
 		db.CurrentChargedX = p.CurrentChargedX;
 		db.CurrentFreeX = p.CurrentFreeX;
-		db.CurrentSta = p.CurrentSta;
+		if (isNew) {
+			db.CurrentSta = p.CurrentSta;
+		}
 		if (!string.IsNullOrEmpty (p.StrWear)) {
 			db.StrWear = p.StrWear;
 		}

@@ -70,7 +70,6 @@ public class ConnectTests : IDisposable {
 		db.CurrentEx = 45;
 		db.CurrentChargedX = 6;
 		db.CurrentFreeX = 7;
-		db.CurrentSta = 70;
 		db.StrWear = "1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1";
 		db.dbTrick.Tricks [1] = -3;
 		db.CurrentRankHistory = new List<int> { 4, 1 };
@@ -79,7 +78,7 @@ public class ConnectTests : IDisposable {
 		Assert.True (Start ("a"));
 		db = DB.instance;
 		Assert.Equal ("rider.1", db.UserDisplayName);
-		Assert.Equal (new[] { 123, 45, 6, 7, 70 }, new[] { db.CurrentCoin, db.CurrentEx, db.CurrentChargedX, db.CurrentFreeX, db.CurrentSta });
+		Assert.Equal (new[] { 123, 45, 6, 7 }, new[] { db.CurrentCoin, db.CurrentEx, db.CurrentChargedX, db.CurrentFreeX });
 		Assert.Equal ("1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1", db.StrWear);
 		Assert.Equal (-3, db.dbTrick.Tricks [1]);
 		Assert.Equal (new List<int> { 4, 1 }, db.CurrentRankHistory);
