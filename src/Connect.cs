@@ -30,7 +30,7 @@ public class Connect : MonoBehaviour {
 
 	// The user's values as the server keeps them.
 	[Serializable]
-	public class UserParams {
+	class UserParams {
 		public string UserID;
 		public string UserDisplayName;
 		public int CurrentCoin;
@@ -49,7 +49,7 @@ public class Connect : MonoBehaviour {
 	}
 
 	[Serializable]
-	public class VisitData {
+	class VisitData {
 		public string UserID;
 		public string UserDisplayName;
 		public string StrWear;
@@ -61,7 +61,7 @@ public class Connect : MonoBehaviour {
 
 	// Answer of register and login.
 	[Serializable]
-	public class LoginData {
+	class LoginData {
 		public UserParams user;
 		// Every visit to the user's park, newest first.
 		public List<VisitData> visits;
@@ -74,17 +74,17 @@ public class Connect : MonoBehaviour {
 	}
 
 	[Serializable]
-	public class ParkList {
+	class ParkList {
 		public List<UserParams> parks;
 	}
 
 	[Serializable]
-	public class BotList {
+	class BotList {
 		public List<BotInfo> bots;
 	}
 
 	[Serializable]
-	public class TimeData {
+	class TimeData {
 		public double time;
 	}
 
