@@ -20,21 +20,31 @@ public class EventReceiver : MonoBehaviour {
 
 	// Animation event of the push clip: calls actPushKick if set.
 	public void PushKick () {
+		if (actPushKick != null)
+			actPushKick ();
 	}
 
 	// Animation event at the end of the landing clip: calls actRandingEnd if set.
 	public void RandingEnd () {
+		if (actRandingEnd != null)
+			actRandingEnd ();
 	}
 
 	// Animation event at the end of the run landing clip: calls actRunRandingEnd if set.
 	public void RunRandingEnd () {
+		if (actRunRandingEnd != null)
+			actRunRandingEnd ();
 	}
 
 	// Animation event at the end of the fall clip: calls actFallOverEnd if set.
 	public void FallOverEnd () {
+		if (actFallOverEnd != null)
+			actFallOverEnd ();
 	}
 
 	// Animation event at the end of the coffin return clip: calls actCoffinEnd if set.
 	public void CoffinEnd () {
+		if (actCoffinEnd != null)
+			actCoffinEnd ();
 	}
 }
