@@ -23,7 +23,7 @@ public class JibList : MonoBehaviour {
 	List<UnReAct> actions = new List<UnReAct>();
 	int numAction;
 	// A piece's appearance is recorded by AddJib before its caller sets its pose; the step takes
-	// the pose at the next change.
+	// the pose it has at the next call here (before the piece can be selected and moved).
 	UnReAct pendingAdd;
 	Transform pendingTra;
 	// Per renderer: the index in its materials of each slot, -1 for none (read once, from the
@@ -133,6 +133,7 @@ public class JibList : MonoBehaviour {
 
 	// Number of pieces placed (not parked).
 	public int GetJibsCount () {
+		settlePending();
 		int n = 0;
 		foreach (Transform tra in tras) {
 			if (tra.gameObject.activeSelf) {
@@ -150,6 +151,7 @@ public class JibList : MonoBehaviour {
 
 	// The piece's material ids {bank, edge, rail, container}, -1 for a slot it doesn't have.
 	public int[] GetMatIdsByTra (Transform tra) {
+		settlePending();
 		int[] ids = {-1, -1, -1, -1};
 		Renderer ren = tra.GetComponent<Renderer>();
 		if (ren == null) {
@@ -188,6 +190,7 @@ public class JibList : MonoBehaviour {
 
 	// Deploy index of a parked (removed, inactive) piece of prefab idp to reuse, or -1.
 	public int IsExistJibUnder (int idp) {
+		settlePending();
 		for (int i = 0; i < tras.Count; i++) {
 			if (idps[i] == idp && !tras[i].gameObject.activeSelf) {
 				return i;
@@ -307,16 +310,19 @@ public class JibList : MonoBehaviour {
 
 	// There is a step to undo.
 	public bool IsUndo () {
+		settlePending();
 		return numAction > 0;
 	}
 
 	// There is a step to redo.
 	public bool IsRedo () {
+		settlePending();
 		return numAction < actions.Count;
 	}
 
 	// Number of undo steps since ResetAction (DB.SetParkMove on saving).
 	public int GetActionCount () {
+		settlePending();
 		return numAction;
 	}
 }

@@ -977,7 +977,7 @@ public class ParkEditor : MonoBehaviour {
         if (SelectIdp < 500) {
             SelectTransform.gameObject.layer = LayerMask.NameToLayer("TransparentFX"); // スナップと地面検知を回避するため
             if (SelectIdp >= 0) {
-                SelectTransform.GetComponentInChildren<Snap>().onCursor = true; // カーソルを消さないようにする  
+                SelectTransform.GetComponentInChildren<Snap>(true).onCursor = true; // カーソルを消さないようにする  
             }
         } else {
             for (int i=0; i<SelectTransform.childCount; i++) {
@@ -1007,7 +1007,7 @@ public class ParkEditor : MonoBehaviour {
                     SelectTransform.gameObject.layer = LayerMask.NameToLayer("Default");
                 }
                 if (SelectIdp >= 0) {
-                    SelectTransform.GetComponentInChildren<Snap>().onCursor = false;
+                    SelectTransform.GetComponentInChildren<Snap>(true).onCursor = false;
                 }
             } else {
                 for (int i=0; i<SelectTransform.childCount; i++) {
