@@ -1,10 +1,11 @@
 // Stand-in for the network library: players, rooms, room options, targets, states and the RPC
-// attribute. Compile-only skeleton: only the members that src calls.
+// attribute. Only the members that src calls.
 using System;
+using System.Collections.Generic;
 
 public class PhotonPlayer {
-	// Player number in the room.
-	public int ID;
+	// Player number in the room (-1 outside a room).
+	public int ID = -1;
 }
 
 public enum PhotonTargets { All, Others, MasterClient }
@@ -27,6 +28,7 @@ public class RoomInfo {
 	public string name = "";
 	public bool IsOpen = true;
 	public int PlayerCount;
+	public byte MaxPlayers;
 	protected ExitGames.Client.Photon.Hashtable properties = new ExitGames.Client.Photon.Hashtable ();
 
 	public ExitGames.Client.Photon.Hashtable CustomProperties {
@@ -40,7 +42,18 @@ public class RoomInfo {
 
 // The room joined.
 public class Room : RoomInfo {
-	// Merges hash into the room's custom properties.
+	internal int masterClientId;
+	internal int lastActor;
+	internal Dictionary<int, int> lastViewNumbers = new Dictionary<int, int> ();
+
+	// Merges hash into the room's custom properties; a null value removes its key.
 	public void SetCustomProperties (ExitGames.Client.Photon.Hashtable hash) {
+		foreach (KeyValuePair<object, object> e in new List<KeyValuePair<object, object>> (hash)) {
+			if (e.Value == null) {
+				properties.Remove (e.Key);
+			} else {
+				properties [e.Key] = e.Value;
+			}
+		}
 	}
 }
