@@ -9,6 +9,7 @@ using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityStandardAssets.CrossPlatformInput;
+using GameServer = Server.GameServer;
 
 // The engine's part: one start of the program (a new process: the game's state starts empty),
 // and the commands a user types, each run through the game's own objects.
@@ -16,7 +17,7 @@ public class Host {
 	// The running start; scene builders read the server's address from it.
 	public static Host Current;
 	// The server stand-in in use and its address; a start that made it stops it.
-	public object Server;
+	public GameServer Server;
 	public string ServerUrl;
 	// persistentDataPath and the PlayerPrefs folder of this start.
 	public string DataPath;
@@ -39,7 +40,7 @@ public class Host {
 	// under the temp folder) and server (default: a new server stand-in; pass another start's
 	// Server so two users share it), registers the scenes and prefabs, loads SoloPark and runs
 	// frames until the login is done or has failed.
-	public static Host Start(string dataPath = null, object server = null) {
+	public static Host Start(string dataPath = null, GameServer server = null) {
 		if (Current != null) Current.Stop(server);
 		var h = new Host();
 		Current = h;
@@ -52,15 +53,16 @@ public class Host {
 		Directory.CreateDirectory(h.DataPath);
 		Engine.DataPath = h.DataPath;
 		h.ownServer = server == null;
-		h.Server = server ?? Part("Server.GameServer", "Start");
-		h.ServerUrl = h.Server == null ? "" : (string)Member(h.Server, "Url");
+		h.Server = server ?? GameServer.Start();
+		h.ServerUrl = h.Server.Url;
 
 		Engine.RegisterScene("SoloPark", SoloPark.Build);
 		Engine.RegisterScene("BattlePark", () => Part("BattlePark", "Build"));
-		Part("SkaterPrefab", "Build");
-		Part("ParkParts", "RegisterPieces");
+		SkaterPrefab.Build();
+		ParkParts.RegisterPieces();
 		SoloPark.RegisterRows();
 		SceneManager.LoadScene("SoloPark");
+		h.Watch();
 		for (int i = 0; i < 60 * 30 && !h.Settled(); i++) h.Frame();
 		h.Frames(FramesAfterCommand);
 		h.StartOutput = h.Take();
@@ -69,8 +71,8 @@ public class Host {
 
 	// Stops the server stand-in this start made (unless the next start shares it) and drops the
 	// data folder it made.
-	public void Stop(object next = null) {
-		if (ownServer && Server != null && Server != next) Member(Server, "Stop");
+	public void Stop(GameServer next = null) {
+		if (ownServer && Server != next) Server.Stop();
 		ownServer = false;
 		if (ownData && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
 		ownData = false;
@@ -160,11 +162,11 @@ public class Host {
 			Print("header: " + Make.Get<Text>(h, "txName").text + "  X " + Make.Get<Text>(h, "txX").text + "  COIN " + Make.Get<Text>(h, "txCoin").text + "  STA " + Make.Get<Text>(h, "txSta").text);
 		}
 		var names = new List<string>();
-		foreach (Button b in UnityEngine.Object.FindObjectsOfType<Button>()) names.Add(b.name);
-		foreach (ButtonUD b in UnityEngine.Object.FindObjectsOfType<ButtonUD>()) names.Add(b.name + "(press)");
-		foreach (InputField f in UnityEngine.Object.FindObjectsOfType<InputField>()) names.Add(f.name + "(type)");
+		foreach (Button b in Shown<Button>()) names.Add(b.name);
+		foreach (ButtonUD b in Shown<ButtonUD>()) names.Add(b.name + "(press)");
+		foreach (InputField f in Shown<InputField>()) names.Add(f.name + "(type)");
 		Print("buttons: " + string.Join(" ", names));
-		foreach (Text t in UnityEngine.Object.FindObjectsOfType<Text>()) {
+		foreach (Text t in Shown<Text>()) {
 			if (!string.IsNullOrEmpty(t.text)) Print("  " + t.name + ": " + Flat(t.text));
 		}
 		ProgressManager pm = Find<ProgressManager>(null);
@@ -172,16 +174,20 @@ public class Host {
 		if (s == null) { Print("skater: none"); return; }
 		Vector3 p = s.transform.position;
 		Print(string.Format(CultureInfo.InvariantCulture, "skater: {0} at ({1:0.00}, {2:0.00}, {3:0.00}) score {4}",
-			s.skst == null ? "-" : s.skst.state.ToString(), p.x, p.y, p.z, s.score == null ? 0 : Mathf.RoundToInt(s.score.CurrentScore)));
+			s.skst == null ? "-" : s.skst.state.ToString(), Round(p.x), Round(p.y), Round(p.z), s.score == null ? 0 : Mathf.RoundToInt(s.score.CurrentScore)));
 	}
 
 	// ---- frames ----
 
 	void Frames(int n) { for (int i = 0; i < n; i++) Frame(); }
 
-	// One frame, then each dialog text that appeared is printed.
 	void Frame() {
 		Engine.Step();
+		Watch();
+	}
+
+	// Prints each dialog text that appeared.
+	void Watch() {
 		UIDialog d = Find<UIDialog>(null);
 		if (d == null) return;
 		string q = Make.Get<GameObject>(d, "goDialog").activeInHierarchy ? Make.Get<Text>(d, "txQuestion").text : null;
@@ -200,11 +206,16 @@ public class Host {
 
 	// ---- helpers ----
 
-	// The first active T named name (null: any), else the first whose texts below it read name;
-	// "name N" picks the Nth of those.
+	// The active T on screen (a hidden joystick is scaled to zero).
+	static List<T> Shown<T>() where T : Component {
+		return new List<T>(UnityEngine.Object.FindObjectsOfType<T>()).FindAll(c => c.transform.lossyScale.x != 0);
+	}
+
+	// The first T on screen named name (null: any), else the first whose texts below it read
+	// name; "name N" picks the Nth of that name.
 	static T Find<T>(string name) where T : Component {
-		T[] all = UnityEngine.Object.FindObjectsOfType<T>();
-		if (name == null) return all.Length > 0 ? all[0] : null;
+		List<T> all = Shown<T>();
+		if (name == null) return all.Count > 0 ? all[0] : null;
 		foreach (T c in all) if (c.name == name) return c;
 		foreach (T c in all) foreach (Text t in c.GetComponentsInChildren<Text>()) if (t.text == name) return c;
 		int sp = name.LastIndexOf(' '), n;
@@ -216,6 +227,7 @@ public class Host {
 
 	static KeyCode Key(string k) { return (KeyCode)Enum.Parse(typeof(KeyCode), k, true); }
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	static double Round(float v) { return Math.Round(v, 2) + 0.0; }
 	static string Flat(string s) { return (s ?? "").Replace("\n", " / "); }
 
 	void Print(string line) { output.Append(line).Append('\n'); }
@@ -229,9 +241,8 @@ public class Host {
 		Console.Error.WriteLine(f);
 	}
 
-	// Parts that other branches write (the skater prefab, the park pieces and editor, the battle
-	// scene, the server stand-in), called by name until all of them are on main; a missing part
-	// is skipped.
+	// Parts that other branches write (the battle scene), called by name until they are on main;
+	// a missing part is skipped.
 	public static object Part(string type, string method, params object[] args) {
 		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
 			System.Type t = a.GetType(type);
@@ -241,14 +252,5 @@ public class Host {
 			}
 		}
 		return null;
-	}
-
-	static object Member(object o, string name) {
-		PropertyInfo p = o.GetType().GetProperty(name);
-		if (p != null) return p.GetValue(o);
-		FieldInfo f = o.GetType().GetField(name);
-		if (f != null) return f.GetValue(o);
-		MethodInfo m = o.GetType().GetMethod(name, System.Type.EmptyTypes);
-		return m == null ? null : m.Invoke(o, null);
 	}
 }

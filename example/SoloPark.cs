@@ -96,7 +96,7 @@ public static class SoloPark {
 		ParkEditor parkEditor = pe.AddComponent<ParkEditor>();
 		pe.AddComponent<JibList>();
 		pe.AddComponent<ParkGenerator>();
-		Host.Part("ParkParts", "BuildEditor", parkEditor);
+		ParkParts.BuildEditor(parkEditor);
 
 		Make.Root("EventSystem", false).AddComponent<EventSystem>();
 		Make.Root("Connector", false).AddComponent<Connect>().ServerUrl = Host.Current.ServerUrl;
@@ -145,7 +145,7 @@ public static class SoloPark {
 		ProgressManager pm = attach.AddComponent<ProgressManager>();
 		attach.AddComponent<GameSound>();
 		Make.Set(attach.AddComponent<FpsView>(), "light", light);
-		pm.prefabSkaterPeer = (GameObject)Host.Part("SkaterPrefab", "Build");
+		pm.prefabSkaterPeer = SkaterPrefab.Build();
 		Make.Set(pm, "goCanvasSkate", canvasSkate);
 		Make.Set(pm, "goCanvasJoy", canvasJoy);
 	}
@@ -199,7 +199,7 @@ public static class SoloPark {
 		Make.Slots(p, Make.Slot(p, r, "TextureBoard", false).transform, "texBankBoard", "texRailBoard", "texCtnBoard");
 		Make.Slots(p, Make.Slot(p, r, "UndoRedoBoard", false).transform, "btnUndo", "btnRedo");
 		Make.Slots(p, Make.Slot(p, r, "captureBoard", false).transform, "btnCapture", "btnCaptureCancel");
-		Host.Part("ParkParts", "FillEditParkUI", p);
+		ParkParts.FillEditParkUI(p);
 	}
 
 	static void OtherPark(Transform cv) {
@@ -255,7 +255,7 @@ public static class SoloPark {
 		// the popup's own skater model: a copy of the skater's model (no Skater, so it only shows)
 		GameObject model = Make.Child(g, "PopSkater");
 		Make.Set(p, "skaterEdit", model.AddComponent<SkaterEdit>());
-		GameObject prefab = (GameObject)Host.Part("SkaterPrefab", "Build");
+		GameObject prefab = SkaterPrefab.Build();
 		Animator anim = prefab == null ? null : prefab.GetComponentInChildren<Animator>(true);
 		if (anim != null) {
 			Transform t = anim.transform;
