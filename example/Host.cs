@@ -8,6 +8,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using CompleteProject;
 using UnityStandardAssets.CrossPlatformInput;
 using GameServer = Server.GameServer;
 
@@ -41,18 +42,20 @@ public class Host {
 	// Server so two users share it), registers the scenes and prefabs, loads SoloPark and runs
 	// frames until the login is done or has failed.
 	public static Host Start(string dataPath = null, GameServer server = null) {
-		if (Current != null) Current.Stop(server);
 		var h = new Host();
+		// a shared server is stopped by the last start that uses it
+		h.ownServer = server == null || (Current != null && Current.ownServer && Current.Server == server);
+		if (Current != null) Current.Stop(server);
 		Current = h;
 		Engine.Reset();
 		Engine.Log = h.OnLog;
-		FieldInfo db = Array.Find(typeof(DB).GetFields(BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public), f => f.FieldType == typeof(DB));
-		db.SetValue(null, null);
+		// a new process: the game's state and the store connection start empty
+		foreach (FieldInfo f in typeof(DB).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType == typeof(DB)) f.SetValue(null, null);
+		foreach (FieldInfo f in typeof(Purchaser).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType.IsInterface) f.SetValue(null, null);
 		h.ownData = dataPath == null;
 		h.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "park-example", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(h.DataPath);
 		Engine.DataPath = h.DataPath;
-		h.ownServer = server == null;
 		h.Server = server ?? GameServer.Start();
 		h.ServerUrl = h.Server.Url;
 

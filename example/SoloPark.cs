@@ -128,7 +128,8 @@ public static class SoloPark {
 
 		Header(cv);
 		MainMenu(cv);
-		Make.Child(cv, "EditSkater").AddComponent<UIEditSkater>().BtnCheck = Make.Button(cv, "BtnCheck", false);
+		UIEditSkater es = Make.Child(cv, "EditSkater").AddComponent<UIEditSkater>();
+		es.BtnCheck = Make.Button(es.transform, "BtnCheck", false);
 		EditTrick(cv);
 		EditPark(cv);
 		OtherPark(cv);
@@ -288,7 +289,9 @@ public static class SoloPark {
 		Make.Set(tb, "button", bar.AddComponent<Button>());
 		Make.Set(tb, "colorAdd", Color.cyan);
 		Make.Set(tb, "colorMinus", Color.red);
-		Make.Slots(tb, bar.transform, "goTutaOn", "goTutaOff", "txIconType", "txStar", "txTrickName", "txScoreAdd", "txScore");
+		Make.Slot(tb, bar.transform, "goTutaOn").AddComponent<Text>().text = "ON";
+		Make.Slot(tb, bar.transform, "goTutaOff").AddComponent<Text>().text = "OFF";
+		Make.Slots(tb, bar.transform, "txIconType", "txStar", "txTrickName", "txScoreAdd", "txScore");
 
 		GameObject thm = Make.Root("thmPark");
 		thm.AddComponent<Image>();
