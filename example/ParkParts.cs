@@ -133,7 +133,8 @@ public static class ParkParts
 		GameObject ground = child(go, "ground", Vector3.zero);
 		ground.tag = "Ground";
 		box(ground, new Vector3(1000f, 1f, 1000f), new Vector3(0, -0.5f, 0), false);
-		ground.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "ground" };
+		// The scene's ground shows the first floor texture until a park sets its own.
+		ground.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "ground", mainTexture = Resources.Load<Texture>("Texture/jib/floor_00") };
 		child(go, "backfield", new Vector3(0, -0.01f, 0)).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "backfield" };
 
 		set(editor, "cursorMove", cursor(go, "cursorMove", "Move", "XYZ", null));
@@ -151,7 +152,7 @@ public static class ParkParts
 				Vector3 dir = axis == "X" ? Vector3.right : (axis == "Y" ? Vector3.up : Vector3.forward);
 				GameObject cy = child(cys, "cy" + axis + (sign > 0 ? "inc" : "dec"), Vector3.zero);
 				cy.tag = "CursorCys";
-				box(cy, Vector3.one + dir * 199f, dir * (sign * 100f), false);
+				box(cy, Vector3.one * 0.2f + dir * 199.8f, dir * (sign * 100f), false);
 				cy.SetActive(false);
 				set(editor, "goCy" + axis + (sign > 0 ? "inc" : "dec"), cy);
 			}
