@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,8 +6,7 @@ using UnityEngine.UI;
 /// with the children and tags the code looks up. SoloPark calls RegisterPieces, BuildEditor and
 /// FillEditParkUI while it builds the scene.
 /// </summary>
-public static class ParkParts
-{
+public static class ParkParts {
 	// Texture ids of the editor's texture boards, one range a board: bank (also edge and ground)
 	// 0..7, rail 8..11, container 12..15.
 	const int numTexBank = 8, numTexRail = 4, numTexCtn = 4;
@@ -16,16 +14,14 @@ public static class ParkParts
 	/// <summary>
 	/// Registers "Prefab/jib/NNN" for the pieces 0..59 and 500..511 (JibList.GetPrefab).
 	/// </summary>
-	public static void RegisterPieces()
-	{
+	public static void RegisterPieces() {
 		for (int idp = 0; idp <= 59; idp++) register(idp);
 		for (int idp = 500; idp <= 511; idp++) register(idp);
 	}
 
 	static bool isRail(int idp) { return (idp >= 20 && idp <= 29) || (idp >= 35 && idp <= 40); }
 
-	static void register(int idp)
-	{
+	static void register(int idp) {
 		Engine.BeginPrefab();
 		var go = new GameObject("jib" + idp.ToString("000"));
 		go.tag = "Jib";
@@ -42,29 +38,23 @@ public static class ParkParts
 		renderer(go, mats);
 		if (idp == 59) go.layer = LayerMask.NameToLayer("Glow");
 
-		if (idp < 500)
-		{
+		if (idp < 500) {
 			// The point the next piece's origin snaps to: the far end of this one.
 			child(go, "snap", new Vector3(0, 0, size.z)).AddComponent<Snap>();
-		}
-		else
-		{
+		} else {
 			// Compound pieces: the parts that are ridden and textured; the root's box only picks.
-			for (int i = 0; i < 2; i++)
-			{
+			for (int i = 0; i < 2; i++) {
 				GameObject part = child(go, "00" + i + "_005", new Vector3(i * 2.5f - 1.25f, 0, 0));
 				part.tag = "JibChild";
 				box(part, new Vector3(2f, 1f, 4f), new Vector3(0, 0.5f, 0), false);
 				renderer(part, new[] { "bank_00", "edge_01" });
 			}
 		}
-		if (isRail(idp))
-		{
+		if (isRail(idp)) {
 			// Grind colliders, as long as the rail (SkaterAI reads localScale.z), and a larger box
 			// to tap the rail while designing.
 			bool twin = idp <= 24;
-			for (int i = 0; i < (twin ? 2 : 1); i++)
-			{
+			for (int i = 0; i < (twin ? 2 : 1); i++) {
 				GameObject col = child(go, i == 0 ? "col" : "col (1)", new Vector3(twin ? i * 0.8f - 0.4f : 0, size.y, 0));
 				col.tag = "GrindCollider";
 				col.transform.localScale = new Vector3(0.1f, 0.1f, size.z);
@@ -82,16 +72,14 @@ public static class ParkParts
 		if (warp != null) warp.AddComponent<WarpCol>();
 	}
 
-	static GameObject child(GameObject parent, string name, Vector3 localPos)
-	{
+	static GameObject child(GameObject parent, string name, Vector3 localPos) {
 		var go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = localPos;
 		return go;
 	}
 
-	static BoxCollider box(GameObject go, Vector3 size, Vector3 center, bool trigger)
-	{
+	static BoxCollider box(GameObject go, Vector3 size, Vector3 center, bool trigger) {
 		var col = go.AddComponent<BoxCollider>();
 		col.size = size;
 		col.center = center;
@@ -99,8 +87,7 @@ public static class ParkParts
 		return col;
 	}
 
-	static Renderer renderer(GameObject go, string[] names)
-	{
+	static Renderer renderer(GameObject go, string[] names) {
 		var mats = new Material[names.Length];
 		for (int i = 0; i < names.Length; i++) mats[i] = new Material { name = names[i] };
 		var ren = go.AddComponent<MeshRenderer>();
@@ -108,27 +95,13 @@ public static class ParkParts
 		return ren;
 	}
 
-	static void set(object o, string field, object value)
-	{
-		o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(o, value);
-	}
-
-	static T get<T>(object o, string field)
-	{
-		return (T)o.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).GetValue(o);
-	}
-
 	/// <summary>
-	/// Gives the scene's park editor (on its own object, at the origin) its JibList and
-	/// ParkGenerator, the ground and back field, the move / turn / scale cursors with their handles
+	/// Gives the scene's park editor (on its own object, at the origin, beside its JibList and
+	/// ParkGenerator) the ground and back field, the move / turn / scale cursors with their handles
 	/// and the guides a handle drag runs along. The cursors and guides start hidden.
 	/// </summary>
-	public static void BuildEditor(ParkEditor editor)
-	{
+	public static void BuildEditor(ParkEditor editor) {
 		GameObject go = editor.gameObject;
-		if (go.GetComponent<JibList>() == null) go.AddComponent<JibList>();
-		if (go.GetComponent<ParkGenerator>() == null) go.AddComponent<ParkGenerator>();
-		set(editor, "generator", go.GetComponent<ParkGenerator>());
 
 		GameObject ground = child(go, "ground", Vector3.zero);
 		ground.tag = "Ground";
@@ -137,50 +110,45 @@ public static class ParkParts
 		ground.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "ground", mainTexture = Resources.Load<Texture>("Texture/jib/floor_00") };
 		child(go, "backfield", new Vector3(0, -0.01f, 0)).AddComponent<MeshRenderer>().sharedMaterial = new Material { name = "backfield" };
 
-		set(editor, "cursorMove", cursor(go, "cursorMove", "Move", "XYZ", null));
-		set(editor, "cursorRot", cursor(go, "cursorRot", "Rot", "XYZ", editor));
-		set(editor, "cursorRotHoriz", cursor(go, "cursorRotHoriz", "Rot", "X", editor));
-		set(editor, "cursorScale", cursor(go, "cursorScale", "Scale", "XYZ", editor));
-		set(editor, "cursorScaleAll", cursor(go, "cursorScaleAll", "Scale", "X", editor));
+		Make.Set(editor, "cursorMove", cursor(go, "cursorMove", "Move", "XYZ", null));
+		Make.Set(editor, "cursorRot", cursor(go, "cursorRot", "Rot", "XYZ", editor));
+		Make.Set(editor, "cursorRotHoriz", cursor(go, "cursorRotHoriz", "Rot", "X", editor));
+		Make.Set(editor, "cursorScale", cursor(go, "cursorScale", "Scale", "XYZ", editor));
+		Make.Set(editor, "cursorScaleAll", cursor(go, "cursorScaleAll", "Scale", "X", editor));
 
 		GameObject cys = child(go, "cys", Vector3.zero);
-		set(editor, "goCys", cys);
-		foreach (string axis in new[] { "X", "Y", "Z" })
-		{
-			for (int sign = 1; sign >= -1; sign -= 2)
-			{
+		Make.Set(editor, "goCys", cys);
+		foreach (string axis in new[] { "X", "Y", "Z" }) {
+			for (int sign = 1; sign >= -1; sign -= 2) {
 				Vector3 dir = axis == "X" ? Vector3.right : (axis == "Y" ? Vector3.up : Vector3.forward);
 				GameObject cy = child(cys, "cy" + axis + (sign > 0 ? "inc" : "dec"), Vector3.zero);
 				cy.tag = "CursorCys";
 				box(cy, Vector3.one * 0.2f + dir * 199.8f, dir * (sign * 100f), false);
 				cy.SetActive(false);
-				set(editor, "goCy" + axis + (sign > 0 ? "inc" : "dec"), cy);
+				Make.Set(editor, "goCy" + axis + (sign > 0 ? "inc" : "dec"), cy);
 			}
 		}
 
 		GameObject line = child(go, "warpLine", Vector3.zero);
-		set(editor, "warpLine", line.AddComponent<LineRenderer>());
+		Make.Set(editor, "warpLine", line.AddComponent<LineRenderer>());
 		line.SetActive(false);
 	}
 
 	// A cursor with a handle collider per axis ("col" + kind + axis) and, for turning and
 	// scaling, the text that shows the angle or scale.
-	static GameObject cursor(GameObject parent, string name, string kind, string axes, ParkEditor editor)
-	{
+	static GameObject cursor(GameObject parent, string name, string kind, string axes, ParkEditor editor) {
 		GameObject cur = child(parent, name, Vector3.zero);
 		cur.SetActive(false);
-		foreach (char a in axes)
-		{
+		foreach (char a in axes) {
 			Vector3 dir = a == 'X' ? Vector3.right : (a == 'Y' ? Vector3.up : Vector3.forward);
 			GameObject h = child(cur, "col" + kind + a, dir * 2f);
 			h.tag = "Cursor";
 			box(h, Vector3.one * 0.8f + dir * 1.2f, Vector3.zero, false);
 		}
-		if (editor != null)
-		{
+		if (editor != null) {
 			string tx = name == "cursorRot" ? "txAngle" : name == "cursorRotHoriz" ? "txAngleHoriz" : name == "cursorScale" ? "txScale" : "txScaleAll";
 			GameObject t = child(cur, tx, Vector3.up * 3f);
-			set(editor, tx, t.AddComponent<TextMesh>());
+			Make.Set(editor, tx, t.AddComponent<TextMesh>());
 			t.SetActive(false);
 		}
 		return cur;
@@ -188,76 +156,34 @@ public static class ParkParts
 
 	/// <summary>
 	/// Gives the park editor's UI its piece thumbnails (on AddBoard, one a slot as UIEditPark.Init
-	/// numbers them; the sprite name "thmNNN" carries the piece id), the texture tabs and texture
-	/// buttons (on TextureBoard: "tabTex0".."tabTex4", "tex00".."tex15"), and the boards that start
-	/// hidden (AddBoard, TextureBoard, addPop, captureBoard) unless the scene set them already.
+	/// numbers them; the sprite name "thmNNN" carries the piece id), the texture tabs (on
+	/// TextureBoard, "tabTex0".."tabTex4") and the texture buttons (on the bank, rail and container
+	/// boards, "tex00".."tex15"). The boards are the scene's.
 	/// </summary>
-	public static void FillEditParkUI(UIEditPark ui)
-	{
-		GameObject addBoard = board(ui, "AddBoard", ui.gameObject);
+	public static void FillEditParkUI(UIEditPark ui) {
+		Transform addBoard = Make.Get<GameObject>(ui, "AddBoard").transform;
 		var thms = new Button[60];
-		for (int i = 0; i < thms.Length; i++)
-		{
+		for (int i = 0; i < thms.Length; i++) {
 			int idp = (i >= 45 && i <= 55) ? 500 + i - 45 : (i == 58 ? 511 : i);
-			string name = "thm" + idp.ToString("000");
-			GameObject b = uiChild(addBoard, name);
-			thms[i] = b.AddComponent<Button>();
-			b.AddComponent<Image>().sprite = new Sprite { name = name };
-			b.AddComponent<UIParkJibAddThm>();
+			thms[i] = Make.Button(addBoard, "thm" + idp.ToString("000"));
+			thms[i].GetComponent<Image>().sprite = new Sprite { name = thms[i].name };
+			thms[i].gameObject.AddComponent<UIParkJibAddThm>();
 		}
-		set(ui, "btnsThmObject", thms);
+		Make.Set(ui, "btnsThmObject", thms);
 
-		GameObject texBoard = board(ui, "TextureBoard", ui.gameObject);
 		var tabs = new Button[5];
 		var imgs = new Image[5];
-		for (int i = 0; i < tabs.Length; i++)
-		{
-			GameObject t = uiChild(texBoard, "tabTex" + i);
-			tabs[i] = t.AddComponent<Button>();
-			imgs[i] = t.AddComponent<Image>();
+		for (int i = 0; i < tabs.Length; i++) {
+			tabs[i] = Make.Button(Make.Get<GameObject>(ui, "TextureBoard").transform, "tabTex" + i);
+			imgs[i] = tabs[i].GetComponent<Image>();
 		}
-		set(ui, "btnsTabTex", tabs);
-		set(ui, "imgsTabTex", imgs);
-		GameObject[] boards = { board(ui, "texBankBoard", texBoard), board(ui, "texRailBoard", texBoard), board(ui, "texCtnBoard", texBoard) };
+		Make.Set(ui, "btnsTabTex", tabs);
+		Make.Set(ui, "imgsTabTex", imgs);
 		var texs = new Button[numTexBank + numTexRail + numTexCtn];
-		for (int i = 0; i < texs.Length; i++)
-		{
-			GameObject parent = boards[i < numTexBank ? 0 : (i < numTexBank + numTexRail ? 1 : 2)];
-			texs[i] = uiChild(parent, "tex" + i.ToString("00")).AddComponent<Button>();
+		for (int i = 0; i < texs.Length; i++) {
+			string board = i < numTexBank ? "texBankBoard" : (i < numTexBank + numTexRail ? "texRailBoard" : "texCtnBoard");
+			texs[i] = Make.Button(Make.Get<GameObject>(ui, board).transform, "tex" + i.ToString("00"));
 		}
-		set(ui, "btnsThmTex", texs);
-
-		GameObject pop = board(ui, "addPop", ui.gameObject);
-		if (get<Image>(ui, "imgAddPopThm") == null) set(ui, "imgAddPopThm", uiChild(pop, "imgAddPopThm").AddComponent<Image>());
-		if (get<GameObject>(ui, "goAddPopCoinThm") == null) set(ui, "goAddPopCoinThm", uiChild(pop, "goAddPopCoinThm"));
-		if (get<Text>(ui, "txAddPopCoinNum") == null) set(ui, "txAddPopCoinNum", uiChild(pop, "txAddPopCoinNum").AddComponent<Text>());
-		if (get<Button>(ui, "btnAddPopYes") == null) set(ui, "btnAddPopYes", uiChild(pop, "btnAddPopYes").AddComponent<Button>());
-		if (get<Button>(ui, "btnAddPopNo") == null) set(ui, "btnAddPopNo", uiChild(pop, "btnAddPopNo").AddComponent<Button>());
-		board(ui, "captureBoard", ui.gameObject);
-		if (get<Button>(ui, "btnSnap") == null)
-		{
-			GameObject snap = uiChild(ui.gameObject, "btnSnap");
-			set(ui, "btnSnap", snap.AddComponent<Button>());
-			uiChild(snap, "txOnOff").AddComponent<Text>().text = "OFF";
-		}
-	}
-
-	// The UI's board in field name, or a new hidden one below parent.
-	static GameObject board(UIEditPark ui, string field, GameObject parent)
-	{
-		GameObject b = get<GameObject>(ui, field);
-		if (b != null) return b;
-		b = uiChild(parent, field);
-		b.SetActive(false);
-		set(ui, field, b);
-		return b;
-	}
-
-	static GameObject uiChild(GameObject parent, string name)
-	{
-		var go = new GameObject(name);
-		go.AddComponent<RectTransform>();
-		go.transform.SetParent(parent.transform, false);
-		return go;
+		Make.Set(ui, "btnsThmTex", texs);
 	}
 }
