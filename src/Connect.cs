@@ -41,7 +41,7 @@ public class Connect : MonoBehaviour {
 		public string StrWear;
 		// The air tricks that are on (others' bots ride them), DBTrick.GetTrickQueueByStr form.
 		public string StrTrick;
-		// DBTrick.Tricks, comma separated.
+		// DBTrick.StrTricks.
 		public string Tricks;
 		public string StrUnlock;
 		// DB.CurrentRankHistory, comma separated.
@@ -329,11 +329,10 @@ public class Connect : MonoBehaviour {
 		p.StrWear = db.StrWear;
 		p.StrUnlock = db.dbJib.StrUnlock;
 		p.RankHistory = string.Join (",", db.CurrentRankHistory);
-		int[] tricks = db.dbTrick.Tricks ?? new int[0];
-		p.Tricks = string.Join (",", tricks);
+		p.Tricks = db.dbTrick.StrTricks;
 		List<int> on = new List<int> ();
-		for (int i = 0; i < tricks.Length; i++) {
-			if (tricks [i] > 0 && db.dbTrick.GetTrickInfo (i).Type != TrickInfo.TrickType.GRIND) {
+		for (int i = 0; i < db.dbTrick.Tricks.Length; i++) {
+			if (db.dbTrick.Tricks [i] > 0 && db.dbTrick.GetTrickInfo (i).Type != TrickInfo.TrickType.GRIND) {
 				on.Add (i);
 			}
 		}
@@ -361,11 +360,8 @@ public class Connect : MonoBehaviour {
 		if (!string.IsNullOrEmpty (p.StrUnlock)) {
 			db.dbJib.StrUnlock = p.StrUnlock;
 		}
-		if (!string.IsNullOrEmpty (p.Tricks) && db.dbTrick.Tricks != null) {
-			string[] tricks = p.Tricks.Split (',');
-			for (int i = 0; i < tricks.Length && i < db.dbTrick.Tricks.Length; i++) {
-				db.dbTrick.Tricks [i] = int.Parse (tricks [i]);
-			}
+		if (!string.IsNullOrEmpty (p.Tricks)) {
+			db.dbTrick.StrTricks = p.Tricks;
 		}
 		db.CurrentRankHistory = new List<int> ();
 		if (!string.IsNullOrEmpty (p.RankHistory)) {

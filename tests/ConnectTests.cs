@@ -2,39 +2,27 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using Server;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// Connect against the server stand-in: one server, each user a data folder of its own.
+// Log in, saves, shared parks and visits against the server stand-in: one server, each user a
+// data folder of its own, each start a new process (Host.Start).
 public class ConnectTests : IDisposable {
 	readonly GameServer server = GameServer.Start ();
-	readonly string root = Path.Combine (Path.GetTempPath (), "connect-" + Guid.NewGuid ().ToString ("N"));
-	Connect connect;
+	readonly string root = Path.Combine (Path.GetTempPath (), "connect-tests", Guid.NewGuid ().ToString ("N"));
+	Host host;
 
 	public void Dispose () {
+		if (Host.Current != null) Host.Current.Stop ();
 		server.Stop ();
 		if (Directory.Exists (root)) Directory.Delete (root, true);
 	}
 
-	// One start of the game as user `user`: a fresh engine and DB, the Connector, AutoLogin.
-	// Returns true when ActionSuccessLogin ran, false when ActionFailedLogin did.
-	bool Start (string user, string url = null) {
-		Engine.Reset ();
-		Engine.DataPath = Path.Combine (root, user);
-		typeof (DB).GetFields (BindingFlags.NonPublic | BindingFlags.Static).First (f => f.FieldType == typeof (DB)).SetValue (null, null);
-		GameObject go = new GameObject ("Connector");
-		connect = go.AddComponent<Connect> ();
-		go.AddComponent<PictureController> ();
-		connect.ServerUrl = url ?? server.Url;
-		DB.instance.connect = connect;
-		return Call ((ok, ng) => {
-			connect.ActionSuccessLogin = ok;
-			connect.ActionFailedLogin = ng;
-			connect.StartCoroutine (connect.AutoLogin ());
-		});
+	Host Start (string user, GameServer on = null) {
+		host = Host.Start (Path.Combine (root, user), on ?? server);
+		return host;
 	}
 
 	// Runs a request to its end: true when its success callback ran, false when the failure one did.
@@ -48,94 +36,96 @@ public class ConnectTests : IDisposable {
 
 	[Fact]
 	public void FirstStartRegistersAndTheNextLogsTheSameUserIn () {
-		Assert.True (Start ("a"));
+		Assert.Contains ("header: skater_", Start ("a").Do ("show"));
 		string a = DB.instance.UserID;
 		Assert.True (a.Length >= 10);
 		Assert.Equal (100, DB.instance.CurrentSta);
-		Assert.False (string.IsNullOrEmpty (DB.instance.UserDisplayName));
 
-		Assert.True (Start ("b"));
+		Start ("b");
+		Assert.NotEqual ("", DB.instance.UserID);
 		Assert.NotEqual (a, DB.instance.UserID);
 
-		Assert.True (Start ("a"));
+		Start ("a");
 		Assert.Equal (a, DB.instance.UserID);
+		Assert.Empty (host.Faults);
 	}
 
 	[Fact]
 	public void SavedValuesComeBackAtTheNextLogin () {
-		Assert.True (Start ("a"));
+		Start ("a");
+		host.Do ("click btnMenu");
+		host.Do ("click btnName");
+		host.Do ("type inputName rider.1");
+		// The values that the other saves send (every save sends them all).
 		DB db = DB.instance;
-		db.UserDisplayName = "rider.1";
 		db.CurrentCoin = 123;
 		db.CurrentEx = 45;
 		db.CurrentChargedX = 6;
 		db.CurrentFreeX = 7;
 		db.StrWear = "1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1";
 		db.dbTrick.Tricks [1] = -3;
+		db.dbJib.UnlockJib (5);
+		string unlock = db.dbJib.StrUnlock;
 		db.CurrentRankHistory = new List<int> { 4, 1 };
-		Assert.True (Call (connect.SaveBattleResult));
+		Assert.True (Call (db.connect.SaveBattleResult));
 
-		Assert.True (Start ("a"));
+		Assert.Contains ("header: rider.1  X 13  COIN 123", Start ("a").Do ("show"));
 		db = DB.instance;
-		Assert.Equal ("rider.1", db.UserDisplayName);
-		Assert.Equal (new[] { 123, 45, 6, 7 }, new[] { db.CurrentCoin, db.CurrentEx, db.CurrentChargedX, db.CurrentFreeX });
+		Assert.Equal (45, db.CurrentEx);
 		Assert.Equal ("1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1", db.StrWear);
 		Assert.Equal (-3, db.dbTrick.Tricks [1]);
+		Assert.Equal (unlock, db.dbJib.StrUnlock);
 		Assert.Equal (new List<int> { 4, 1 }, db.CurrentRankHistory);
-		Assert.Equal (1, db.GetLastRank ());
+		Assert.Empty (host.Faults);
 	}
 
 	[Fact]
 	public void ReleasedParkIsListedVisitedAndTheOwnerSeesTheVisit () {
-		const string park = "{\"idmg\":2,\"parkInfo\":[{\"a\":3,\"b\":0,\"c\":\"1,0,2\",\"d\":\"0,90,0\",\"e\":\"1,1,1\",\"f\":-1,\"g\":-1,\"h\":-1,\"i\":-1}]}";
-		Assert.True (Start ("owner"));
-		string owner = DB.instance.UserID;
+		Start ("owner");
+		string owner = DB.instance.UserID, ownerPark = DB.instance.dbJib.JsonParkMy;
 		int ex = DB.instance.CurrentEx;
-		DB.instance.dbJib.JsonParkMy = park;
-		Assert.True (Call (connect.SaveParkJson));
-		connect.GetComponent<PictureController> ().TakePark ();
-		Engine.Step ();
-		Engine.Step ();
+		foreach (string c in new[] { "click btnMenu", "click btnEditPark", "click btnRelease", "click btnOk", "click btnCapture", "wait 2", "click btnOk", "click btnEnd" }) host.Do (c);
+		Assert.False (DB.instance.IsParkClose ());
 
-		Assert.True (Start ("visitor"));
+		Start ("visitor");
 		string visitor = DB.instance.UserID;
-		connect.GetComponent<PictureController> ().TakeFace ();
-		Engine.Step ();
-		List<Image> thumbs = Enumerable.Range (0, 48).Select (i => new GameObject ("thm").AddComponent<Image> ()).ToList ();
-		Assert.True (Call ((ok, ng) => connect.GetOtherUsers (true, thumbs, ok, ng)));
-		Assert.Single (DB.instance.ListParkInfoNew);
-		Assert.Equal (owner, DB.instance.ListParkInfoNew [0] [0]);
-		Engine.Step ();
-		Assert.NotNull (thumbs [0].sprite);
-		Assert.Null (thumbs [1].sprite);
+		DB.instance.StrWear = "1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1";
+		DB.instance.connect.SaveEditSkater ();
+		UnityEngine.Object.FindObjectsOfType<PictureController> () [0].TakeFace ();
+		host.Do ("click btnMenu");
+		host.Do ("click btnGoOther");
+		Assert.Equal (owner, DB.instance.ListParkInfoNew.Single () [0]);
+		Image[] thumbs = UnityEngine.Object.FindObjectsOfType<Image> ().Where (i => i.name == "thmPark(Clone)").ToArray ();
+		Assert.Equal (48, thumbs.Length);
+		Assert.Equal (1, thumbs.Count (i => i.sprite.texture != null));
+		Assert.Contains ("skater_" + owner.Substring (0, 4), host.Do ("click thmPark(Clone)") + host.Do ("show"));
+		host.Do ("click btnGoPark");
+		Assert.Equal (DB.GameMode.OTHERPARK, DB.instance.gameMode);
+		Assert.Equal (ownerPark, DB.instance.dbJib.GetJsonPark (1));
+		// The EX the visitor earns there is shared (Skater calls this after SaveEx).
+		DB.instance.connect.Visit (5);
+		host.Do ("wait 1");
 
-		Assert.True (Call ((ok, ng) => connect.GetParkJson ("pj_" + owner + ".json", ok, ng)));
-		Assert.Equal (park, DB.instance.dbJib.GetJsonPark (1));
-		DB.instance.CurrentParkOwnerName = owner;
-		connect.ClearVisitCache ();
-		connect.Visit (1);
-		connect.Visit (5);
-		Engine.Step ();
-
-		Assert.True (Start ("owner"));
-		DB db = DB.instance;
-		Assert.Equal (new[] { 1, 6, 1, ex + 6 }, new[] { db.VisitAddVisitor, db.VisitAddEx, db.CurrentVisitor, db.CurrentEx });
-		Assert.Equal (visitor, db.Visitors.Single ().VisitorName);
-		Assert.Equal (6, db.Visitors [0].Ex);
-		Assert.False (db.Visitors [0].IsOpen);
-		Image face = new GameObject ("face").AddComponent<Image> ();
-		connect.GetFaceImage (face, visitor);
-		Engine.Step ();
+		string shown = Start ("owner").Do ("click btnMenu") + host.Do ("show");
+		Assert.Contains ("1 skater came to my park. / Got 6 EX.", shown);
+		Assert.Equal (ex + 6, DB.instance.CurrentEx);
+		shown = host.Do ("click btnVisitor") + host.Do ("show");
+		Assert.Contains ("skater_" + visitor.Substring (0, 4), shown);
+		VisitorInfo v = DB.instance.Visitors.Single ();
+		Assert.Equal (new object[] { visitor, 6, false }, new object[] { v.VisitorName, v.Ex, v.IsOpen });
+		Image face = UnityEngine.Object.FindObjectsOfType<UIVisitorBar> ().Single ().GetComponentsInChildren<Image> ().First (i => i.name == "imgFace");
 		Assert.Equal (Screen.height / 2, face.sprite.texture.width);
 
-		// Seen once: the login after that has no new visitors.
-		Assert.True (Start ("owner"));
+		// Seen once: the next login brings no new visitors.
+		Start ("owner");
 		Assert.Equal (new[] { 0, 0, 1 }, new[] { DB.instance.VisitAddVisitor, DB.instance.VisitAddEx, DB.instance.CurrentVisitor });
+		Assert.Empty (host.Faults);
 	}
 
 	[Fact]
 	public void BattleParksAndBotsComeFromTheServer () {
-		Assert.True (Start ("a"));
+		Start ("a");
+		Connect connect = DB.instance.connect;
 		for (int n = 1; n <= 8; n++) {
 			Assert.True (Call ((ok, ng) => connect.GetParkJson ("pj_battle_" + n + ".json", ok, ng)));
 			JibListForJson jl = JsonUtility.FromJson<JibListForJson> (DB.instance.dbJib.GetJsonPark (2));
@@ -152,19 +142,25 @@ public class ConnectTests : IDisposable {
 
 	[Fact]
 	public void FailedRequestsCallTheFailureCallback () {
-		// An unknown user answers an error status.
-		Directory.CreateDirectory (Path.Combine (root, "a"));
-		Engine.DataPath = Path.Combine (root, "a");
-		ZDatabase.Set ("UserID", "nosuchuser0");
-		Assert.False (Start ("a"));
+		const string loginFailed = "dialog: Failed to data connection. Please wait for a while";
+		// A server that is down: the login fails, and so does a request after a good login.
+		GameServer down = GameServer.Start ();
+		down.Stop ();
+		Assert.Contains (loginFailed, Start ("a", down).StartOutput);
 		Assert.Equal ("", DB.instance.UserID);
-		Assert.False (Call ((ok, ng) => connect.GetParkJson ("pj_nosuchuser0.json", ok, ng)));
 
-		// A server that is down.
-		string url = server.Url;
+		Start ("b");
 		server.Stop ();
-		Assert.False (Start ("b", url));
-		Assert.False (Call (connect.SaveChangeParam));
-		Assert.False (Call (connect.GetUtcTime));
+		host.Do ("click btnMenu");
+		Assert.Contains ("dialog: Failed to data connection.", host.Do ("click btnGoOther"));
+
+		// An error status: a kept ID that the server does not know.
+		GameServer other = GameServer.Start ();
+		try {
+			Assert.Contains (loginFailed, Start ("b", other).StartOutput);
+			Assert.Equal ("", DB.instance.UserID);
+		} finally {
+			other.Stop ();
+		}
 	}
 }
