@@ -37,7 +37,8 @@ public class UIEditSkater : MonoBehaviour {
 		goRoot = newUi("goRoot", transform);
 		foreach (string key in DB.WearKeys) {
 			string k = key;
-			newButton("btnPart_" + k, goRoot.transform, k.ToUpper()).onClick.AddListener(() => openPart(k));
+			string label = k.StartsWith("color") ? "COLOR " + k.Substring(5).ToUpper() : k.ToUpper();
+			newButton("btnPart_" + k, goRoot.transform, label).onClick.AddListener(() => openPart(k));
 		}
 		goThm = newUi("goThm", transform);
 		for (int i = 0; i < 10; i++) {
