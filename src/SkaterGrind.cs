@@ -32,6 +32,8 @@ public class SkaterGrind : MonoBehaviour {
 	Transform rail;
 	Transform lastRail;
 	Vector3 dir;
+	// Where OnGrind put the board last; moved far from it (a return or a warp), the grind ends.
+	Vector3 posOnRail;
 	float along;
 	float speed;
 	int cntTrick;
@@ -52,7 +54,7 @@ public class SkaterGrind : MonoBehaviour {
 	void FixedUpdate () {
 		if (skater == null || skater.skst == null)
 			return;
-		// Skater set NONE (a jump off the rail) or the rail is gone.
+		// Skater set NONE: it jumped off the rail.
 		if (rail != null && grindType == GrindType.NONE)
 			leave (false);
 		if (railSlowTime > 0) {
@@ -116,6 +118,8 @@ public class SkaterGrind : MonoBehaviour {
 		rail = t;
 		lastRail = t;
 		along = Vector3.Dot (skater.Tra.position - top, axis);
+		posOnRail = top + axis * along;
+		skater.Tra.position = posOnRail;
 		Vector3 vel = skater.Rigi.velocity;
 		dir = Vector3.Dot (vel, axis) >= 0 ? axis : -axis;
 		speed = System.Math.Max (Mathf.Abs (Vector3.Dot (new Vector3 (vel.x, 0, vel.z), axis)), minSpeed * 3);
@@ -153,7 +157,7 @@ public class SkaterGrind : MonoBehaviour {
 	// edge, moves it along, shows sparks; at the end of it grindType = NONE and the skater is in
 	// the air. The grind trick is scored through SkaterScore.SetTrick.
 	public void OnGrind () {
-		if (rail == null) {
+		if (rail == null || Vector3.Distance (skater.Tra.position, posOnRail) > 1f) {
 			leave (true);
 			return;
 		}
@@ -169,7 +173,8 @@ public class SkaterGrind : MonoBehaviour {
 			leave (true);
 			return;
 		}
-		skater.Tra.position = top + axis * along;
+		posOnRail = top + axis * along;
+		skater.Tra.position = posOnRail;
 		skater.Rigi.velocity = dir * speed;
 		Quaternion q = Quaternion.LookRotation (dir, Vector3.up);
 		skater.Tra.rotation = q;
