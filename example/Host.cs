@@ -38,10 +38,11 @@ public class Host {
 	Vector3 pointer;
 
 	// One start: resets the engine and the game's state, uses dataPath (default: a new empty folder
-	// under the temp folder) and server (default: a new server stand-in; pass another start's
-	// Server so two users share it), registers the scenes and prefabs, loads SoloPark and runs
+	// under the temp folder) and the server stand-in (default: a new one; shared: another start's
+	// Server, a Server.GameServer, so two users share it), registers the scenes and prefabs, loads SoloPark and runs
 	// frames until the login is done or has failed.
-	public static Host Start(string dataPath = null, GameServer server = null) {
+	public static Host Start(string dataPath = null, object shared = null) {
+		var server = (GameServer)shared;
 		var h = new Host();
 		// a shared server is stopped by the last start that uses it
 		h.ownServer = server == null || (Current != null && Current.ownServer && Current.Server == server);
@@ -60,7 +61,7 @@ public class Host {
 		h.ServerUrl = h.Server.Url;
 
 		Engine.RegisterScene("SoloPark", SoloPark.Build);
-		Engine.RegisterScene("BattlePark", () => Part("BattlePark", "Build"));
+		Engine.RegisterScene("BattlePark", BattlePark.Build);
 		SkaterPrefab.Build();
 		ParkParts.RegisterPieces();
 		SoloPark.RegisterRows();
@@ -242,18 +243,5 @@ public class Host {
 		string f = type + ": " + condition + "\n" + string.Join("\n", st, 0, Math.Min(st.Length, 8));
 		Faults.Add(f);
 		Console.Error.WriteLine(f);
-	}
-
-	// Parts that other branches write (the battle scene), called by name until they are on main;
-	// a missing part is skipped.
-	public static object Part(string type, string method, params object[] args) {
-		foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) {
-			System.Type t = a.GetType(type);
-			if (t == null) continue;
-			foreach (MethodInfo m in t.GetMethods(BindingFlags.Public | BindingFlags.Static)) {
-				if (m.Name == method && m.GetParameters().Length == args.Length) return m.Invoke(null, BindingFlags.DoNotWrapExceptions, null, args, null);
-			}
-		}
-		return null;
 	}
 }
