@@ -4,11 +4,11 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Text;
+using CompleteProject;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using CompleteProject;
 using UnityStandardAssets.CrossPlatformInput;
 using GameServer = Server.GameServer;
 
@@ -39,7 +39,7 @@ public class Host {
 
 	// One start: resets the engine and the game's state, uses dataPath (default: a new empty folder
 	// under the temp folder) and the server stand-in (default: a new one; shared: another start's
-	// Server, a Server.GameServer, so two users share it), registers the scenes and prefabs, loads SoloPark and runs
+	// Server, so two users share it), registers the scenes and prefabs, loads SoloPark and runs
 	// frames until the login is done or has failed.
 	public static Host Start(string dataPath = null, object shared = null) {
 		var server = (GameServer)shared;
@@ -91,13 +91,14 @@ public class Host {
 	// Runs one typed command and returns what it printed.
 	public string Do(string command) {
 		string[] w = (command ?? "").Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		string cmd = w.Length == 0 ? "" : w[0].ToLowerInvariant();
 		string rest = w.Length < 2 ? "" : command.Trim().Substring(w[0].Length).Trim();
 		try {
-			switch (w.Length == 0 ? "" : w[0].ToLowerInvariant()) {
+			switch (cmd) {
 			case "": return "";
 			case "click": Click(rest); break;
 			case "press":
-			case "release": Press(w, w[0].ToLowerInvariant() == "press"); break;
+			case "release": Press(w, cmd == "press"); break;
 			case "key":
 				Input.SetKey(Key(w[1]), true);
 				Frame();
@@ -109,7 +110,7 @@ public class Host {
 			case "down":
 			case "move":
 				Vector3 p = new Vector3(Num(w[1]), Num(w[2]), 0);
-				bool began = w[0] == "down";
+				bool began = cmd == "down";
 				Input.SetMouse(p, true);
 				Input.SetTouches(new Touch { fingerId = 0, position = p, deltaPosition = began ? Vector2.zero : (Vector2)(p - pointer), phase = began ? TouchPhase.Began : TouchPhase.Moved });
 				pointer = p;
@@ -130,6 +131,8 @@ public class Host {
 			Print("missing argument: " + command);
 		} catch (FormatException) {
 			Print("not a number: " + command);
+		} catch (ArgumentException) {
+			Print("unknown key: " + command);
 		}
 		Frames(FramesAfterCommand);
 		return Take();
@@ -162,7 +165,7 @@ public class Host {
 		UIDialog d = Find<UIDialog>(null);
 		if (d != null && Make.Get<GameObject>(d, "goDialog").activeInHierarchy) Print("dialog: " + Flat(Make.Get<Text>(d, "txQuestion").text));
 		UIHeader h = Find<UIHeader>(null);
-		if (h != null) {
+		if (h != null && Make.Get<Text>(h, "txName").text != "") {
 			Print("header: " + Make.Get<Text>(h, "txName").text + "  X " + Make.Get<Text>(h, "txX").text + "  COIN " + Make.Get<Text>(h, "txCoin").text + "  STA " + Make.Get<Text>(h, "txSta").text);
 		}
 		var names = new List<string>();
