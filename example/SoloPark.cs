@@ -142,6 +142,8 @@ public static class SoloPark {
 		PopGoPark(cv);
 		Dialog(cv);
 
+		// last, so that ProgressManager.Awake (the login, or the whole start when a user is
+		// already logged in) runs after every other Awake
 		GameObject attach = Make.Root("Attach", false);
 		ProgressManager pm = attach.AddComponent<ProgressManager>();
 		attach.AddComponent<GameSound>();
