@@ -78,11 +78,14 @@ public class SkaterScore : MonoBehaviour {
 		CurrentScore = Mathf.Round (CurrentScore * CurrentBonus);
 	}
 
-	// Adds CurrentScore to Sum and, while OnBattle, to TotalScoreBattle.
+	// Adds CurrentScore to Sum and, while OnBattle, to TotalScoreBattle, which re-sorts the live
+	// ranking.
 	public void PutScore () {
 		Sum += CurrentScore;
-		if (OnBattle)
+		if (OnBattle) {
 			TotalScoreBattle += CurrentScore;
+			skater.battleManager.ReList ();
+		}
 	}
 
 	// Clears the trick: CurrentScore 0, CurrentBonus 1, spins 0 (after PutScore and on a fall).
@@ -109,5 +112,6 @@ public class SkaterScore : MonoBehaviour {
 	// A remote client sent its skater's battle total sc.
 	public void ReceivePeerScore (float sc) {
 		TotalScoreBattle = sc;
+		skater.battleManager.ReList ();
 	}
 }
