@@ -315,20 +315,11 @@ public class SkaterTests {
 		sc.EndTrick();
 		Assert.Equal(0f, sc.CurrentScore);
 
-		// Landed points go to the sum, and to the battle total only between GO and the end.
+		// Landed points go to the sum (the battle total is BattleTests' part).
 		sc.Sum = 0;
-		sc.TotalScoreBattle = 7;
 		sc.CurrentScore = 100;
 		sc.PutScore();
-		Assert.Equal(7f, sc.TotalScoreBattle);
-		sc.StartAttackBattle();
-		sc.PutScore();
-		sc.EndAttack();
-		sc.PutScore();
-		Assert.Equal(100f, sc.TotalScoreBattle);
-		Assert.Equal(300f, sc.Sum);
-		sc.ReceivePeerScore(250);
-		Assert.Equal(250f, sc.TotalScoreBattle);
+		Assert.Equal(100f, sc.Sum);
 	}
 
 	[Fact]
