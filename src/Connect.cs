@@ -110,14 +110,7 @@ public class Connect : MonoBehaviour {
 				ZDatabase.Set (KeyUserID, data.user.UserID);
 			}
 			setLogin (data, isNew);
-			if (ActionSuccessLogin != null) {
-				ActionSuccessLogin ();
-			}
-		}, () => {
-			if (ActionFailedLogin != null) {
-				ActionFailedLogin ();
-			}
-		});
+		}, ActionSuccessLogin, ActionFailedLogin);
 	}
 
 	// Saves the user's parameters (coins, EX, X, stamina, name, unlocked pieces, trick states).
@@ -151,9 +144,7 @@ public class Connect : MonoBehaviour {
 
 	// Saves the battle result: DB.CurrentRankHistory, CurrentEx and stamina.
 	public void SaveBattleResult (Action onSuccess, Action onFailed) {
-		WWWForm form = userForm ();
-		form.AddField ("rank", DB.instance.GetLastRank ());
-		post ("battle", form, onSuccess, onFailed);
+		post ("save", userForm (), onSuccess, onFailed);
 	}
 
 	// Sends an error report text (ProgressManager's log callback, first error only). Fire and forget.
@@ -167,20 +158,14 @@ public class Connect : MonoBehaviour {
 	public void GetUtcTime (Action onSuccess, Action onFailed) {
 		StartCoroutine (send ("time", new WWWForm (), (DownloadHandler dh) => {
 			setTime (JsonUtility.FromJson<TimeData> (dh.text).time);
-			if (onSuccess != null) {
-				onSuccess ();
-			}
-		}, onFailed));
+		}, onSuccess, onFailed));
 	}
 
 	// Fetches the bot players into DB.BotStock (before a battle room is made).
 	public void GetBotPlayers (Action onSuccess, Action onFailed) {
 		StartCoroutine (send ("bots", new WWWForm (), (DownloadHandler dh) => {
 			DB.instance.BotStock = JsonUtility.FromJson<BotList> (dh.text).bots;
-			if (onSuccess != null) {
-				onSuccess ();
-			}
-		}, onFailed));
+		}, onSuccess, onFailed));
 	}
 
 	// Downloads a park file and hands it to DB.dbJib.SetJsonPark: "pj_battle_N.json" (N 1..8) as
@@ -190,10 +175,7 @@ public class Connect : MonoBehaviour {
 		form.AddField ("file", fileName);
 		StartCoroutine (send ("park", form, (DownloadHandler dh) => {
 			DB.instance.dbJib.SetJsonPark (fileName.StartsWith ("pj_battle_") ? 2 : 1, dh.text);
-			if (onSuccess != null) {
-				onSuccess ();
-			}
-		}, onFailed));
+		}, onSuccess, onFailed));
 	}
 
 	// Uploads DB.dbJib.JsonParkMy as "pj_" + UserID + ".json" and marks the park released (open).
@@ -203,12 +185,17 @@ public class Connect : MonoBehaviour {
 		post ("release", form, onSuccess, onFailed);
 	}
 
-	// Fills DB.ListParkInfoNew (isNew: the newest released parks, 48) or DB.ListParkInfoPick (24)
-	// and loads each park's thumbnail into images[i].sprite as it arrives; images has one per slot.
+	// Fills DB.ListParkInfoNew (isNew: the newest released parks, 48) or DB.ListParkInfoPick (the
+	// most visited, 24) and loads each park's thumbnail into images[i].sprite as it arrives; images
+	// has one per slot. Only the slots of the parks received stay shown: a click on one reads its
+	// entry of the list (UIOtherPark.MakeList), so a failed or short answer hides the rest.
 	public void GetOtherUsers (bool isNew, List<Image> images, Action onSuccess, Action onFailed) {
 		WWWForm form = new WWWForm ();
 		form.AddField ("isNew", isNew ? 1 : 0);
 		form.AddField ("num", images.Count);
+		foreach (Image image in images) {
+			image.gameObject.SetActive (false);
+		}
 		StartCoroutine (send ("parks", form, (DownloadHandler dh) => {
 			List<string[]> list = new List<string[]> ();
 			foreach (UserParams p in JsonUtility.FromJson<ParkList> (dh.text).parks) {
@@ -220,12 +207,10 @@ public class Connect : MonoBehaviour {
 				DB.instance.ListParkInfoPick = list;
 			}
 			for (int i = 0; i < list.Count && i < images.Count; i++) {
+				images [i].gameObject.SetActive (true);
 				GetParkImage (images [i], list [i] [0]);
 			}
-			if (onSuccess != null) {
-				onSuccess ();
-			}
-		}, onFailed));
+		}, onSuccess, onFailed));
 	}
 
 	// Loads userName's park thumbnail (PictureController.TakePark) into image.sprite.
@@ -268,15 +253,12 @@ public class Connect : MonoBehaviour {
 	// ---- requests ----
 
 	void post (string request, WWWForm form, Action onSuccess, Action onFailed) {
-		StartCoroutine (send (request, form, (DownloadHandler dh) => {
-			if (onSuccess != null) {
-				onSuccess ();
-			}
-		}, onFailed));
+		StartCoroutine (send (request, form, null, onSuccess, onFailed));
 	}
 
-	// Sends one request; a connection error or an error status calls onFailed.
-	IEnumerator send (string request, WWWForm form, Action<DownloadHandler> onAnswer, Action onFailed) {
+	// Sends one request: a good answer goes to onAnswer, then onSuccess is called; a connection
+	// error or an error status calls onFailed. Each may be null.
+	IEnumerator send (string request, WWWForm form, Action<DownloadHandler> onAnswer, Action onSuccess, Action onFailed) {
 		UnityWebRequest req = UnityWebRequest.Post (ServerUrl + request, form);
 		req.timeout = 10;
 		yield return req.SendWebRequest ();
@@ -286,7 +268,12 @@ public class Connect : MonoBehaviour {
 				onFailed ();
 			}
 		} else {
-			onAnswer (req.downloadHandler);
+			if (onAnswer != null) {
+				onAnswer (req.downloadHandler);
+			}
+			if (onSuccess != null) {
+				onSuccess ();
+			}
 		}
 	}
 
@@ -300,7 +287,7 @@ public class Connect : MonoBehaviour {
 			if (image != null && tex.LoadImage (dh.data)) {
 				image.sprite = Sprite.Create (tex, new Rect (0, 0, tex.width, tex.height), new Vector2 (0.5f, 0.5f));
 			}
-		}, null));
+		}, null, null));
 	}
 
 	WWWForm idForm () {
@@ -382,6 +369,6 @@ public class Connect : MonoBehaviour {
 	}
 
 	void setTime (double serverMs) {
-		DB.instance.GapDeviceTime = serverMs - (DateTime.UtcNow - new DateTime (1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalMilliseconds;
+		DB.instance.GapDeviceTime = serverMs - (DateTime.UtcNow - DateTime.UnixEpoch).TotalMilliseconds;
 	}
 }

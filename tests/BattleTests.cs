@@ -147,4 +147,17 @@ public class BattleTests : IDisposable {
 		Assert.Equal(DB.GameMode.MYPARK, DB.instance.gameMode);
 		Assert.Empty(host.Faults);
 	}
+
+	[Fact]
+	public void OnlineIsRefusedInTheServersMaintenanceWindow() {
+		host = Host.Start();
+		// the server's clock at 0:00 UTC, amid the park swap (23:55 to 0:05)
+		host.Server.ClockOffset = -DateTime.UtcNow.TimeOfDay;
+		int sta;
+		Assert.Contains("We are replacing park facilities now", Enter(out sta));
+		Assert.Equal(sta, DB.instance.CurrentSta);
+		Assert.Equal(DB.GameMode.MYPARK, DB.instance.gameMode);
+		Assert.Null(One<BattleManager>());
+		Assert.Empty(host.Faults);
+	}
 }

@@ -95,9 +95,10 @@ public class ConnectTests : IDisposable {
 		host.Do ("click btnMenu");
 		host.Do ("click btnGoOther");
 		Assert.Equal (owner, DB.instance.ListParkInfoNew.Single () [0]);
-		Image[] thumbs = UnityEngine.Object.FindObjectsOfType<Image> ().Where (i => i.name == "thmPark(Clone)").ToArray ();
-		Assert.Equal (48, thumbs.Length);
-		Assert.Equal (1, thumbs.Count (i => i.sprite.texture != null));
+		// 48 slots, the one park received shown with its picture, the empty ones hidden
+		Image thumb = UnityEngine.Object.FindObjectsOfType<Image> ().Single (i => i.name == "thmPark(Clone)");
+		Assert.Equal (48, thumb.transform.parent.childCount);
+		Assert.NotNull (thumb.sprite.texture);
 		Assert.Contains ("skater_" + owner.Substring (0, 4), host.Do ("click thmPark(Clone)") + host.Do ("show"));
 		host.Do ("click btnGoPark");
 		Assert.Equal (DB.GameMode.OTHERPARK, DB.instance.gameMode);
@@ -153,6 +154,7 @@ public class ConnectTests : IDisposable {
 		server.Stop ();
 		host.Do ("click btnMenu");
 		Assert.Contains ("dialog: Failed to data connection.", host.Do ("click btnGoOther"));
+		Assert.DoesNotContain (UnityEngine.Object.FindObjectsOfType<Image> (), i => i.name == "thmPark(Clone)");
 
 		// An error status: a kept ID that the server does not know.
 		GameServer other = GameServer.Start ();

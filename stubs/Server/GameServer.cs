@@ -1,9 +1,11 @@
 // Stand-in for the game's server: a plain HTTP service on 127.0.0.1 that keeps users, their
-// values, park files, pictures, visits and battle results in memory and answers Connect's requests.
+// values (the battle results among them), park files, pictures, visits, purchase logs and error
+// reports in memory and answers Connect's requests.
 // A request is a POST of form fields to Url + its name; the answer is JSON, or a park file or a
 // picture itself; an unknown user, file or picture answers 404. The seed data (the battle parks
 // pj_battle_N.json and the bot players bots.json) is read from data/ beside this assembly.
-// Host API: GameServer.Start() on a free port, .Url ("http://127.0.0.1:PORT/"), .Stop().
+// Host API: GameServer.Start() on a free port, .Url ("http://127.0.0.1:PORT/"), .Stop(), and the
+// setting ClockOffset.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -28,19 +30,22 @@ namespace Server {
 			// Order of the last park release; 0: never released.
 			public long released;
 			public Dictionary<string, byte[]> images = new Dictionary<string, byte[]>();
-			public List<int> battles = new List<int>();
+			// "num receipt" of each purchase log (no receipt: before buying).
 			public List<string> purchases = new List<string>();
 		}
 
 		readonly HttpListener listener;
-		readonly object gate = new object();
 		readonly Dictionary<string, User> users = new Dictionary<string, User>();
 		readonly Dictionary<string, string> parks = new Dictionary<string, string>();
+		// The error reports received.
 		readonly List<string> errors = new List<string>();
 		readonly string bots;
 		long releases;
 
 		public string Url { get; private set; }
+		// Setting: how far the server's clock runs ahead of this machine's UTC clock (its time
+		// answers and visit times); zero by default.
+		public TimeSpan ClockOffset;
 
 		GameServer(HttpListener listener, string url) {
 			this.listener = listener;
@@ -78,8 +83,7 @@ namespace Server {
 				try { ctx = listener.GetContext(); } catch (Exception) { return; }
 				try {
 					string body = new StreamReader(ctx.Request.InputStream).ReadToEnd();
-					byte[] answer;
-					lock (gate) answer = Handle(ctx.Request.Url.AbsolutePath.Trim('/'), HttpUtility.ParseQueryString(body));
+					byte[] answer = Handle(ctx.Request.Url.AbsolutePath.Trim('/'), HttpUtility.ParseQueryString(body));
 					if (answer == null) ctx.Response.StatusCode = 404;
 					else ctx.Response.OutputStream.Write(answer, 0, answer.Length);
 				} catch (Exception) {
@@ -114,12 +118,10 @@ namespace Server {
 				case "login":
 					return u == null ? null : Login(u);
 				case "save":
-				case "battle":
 					if (u == null) return null;
 					foreach (var kv in JsonNode.Parse(f["user"]).AsObject()) {
 						if (kv.Key != "UserID") u.values[kv.Key] = kv.Value == null ? null : kv.Value.DeepClone();
 					}
-					if (request == "battle") u.battles.Add(int.Parse(f["rank"]));
 					return Json(new JsonObject());
 				case "iap":
 					if (u == null) return null;
@@ -175,7 +177,7 @@ namespace Server {
 					}
 					int ex = int.Parse(f["ex"]);
 					rec["Ex"] = (int)rec["Ex"] + ex;
-					rec["Time"] = DateTime.UtcNow.ToString("o");
+					rec["Time"] = Clock().ToString("o");
 					owner.newEx += ex;
 					return Json(new JsonObject());
 				}
@@ -207,7 +209,8 @@ namespace Server {
 		}
 
 		static string Str(User u, string key) { JsonNode n = u.values[key]; return n == null ? "" : (string)n; }
-		static double Now() { return (DateTime.UtcNow - DateTime.UnixEpoch).TotalMilliseconds; }
+		DateTime Clock() { return DateTime.UtcNow + ClockOffset; }
+		double Now() { return (Clock() - DateTime.UnixEpoch).TotalMilliseconds; }
 		static byte[] Json(JsonNode n) { return Encoding.UTF8.GetBytes(n.ToJsonString()); }
 	}
 }
