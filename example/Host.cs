@@ -17,7 +17,8 @@ using GameServer = Server.GameServer;
 public class Host {
 	// The running start; scene builders read the server's address from it.
 	public static Host Current;
-	// The server stand-in in use and its address; a start that made it stops it.
+	// The server stand-in in use and its address; the start that made it (or the last start that
+	// took it over) stops it.
 	public GameServer Server;
 	public string ServerUrl;
 	// persistentDataPath and the PlayerPrefs folder of this start.
@@ -29,7 +30,8 @@ public class Host {
 	// "quit" was typed or the game asked to quit.
 	public bool QuitRequested { get { return quit || Engine.QuitRequested; } }
 
-	public const int FramesAfterCommand = 5;
+	// Frames run after each command and after the start settled.
+	const int FramesAfterCommand = 5;
 
 	bool ownServer, ownData, quit;
 	readonly StringBuilder output = new StringBuilder();
@@ -38,22 +40,23 @@ public class Host {
 	Vector3 pointer;
 
 	// One start: resets the engine and the game's state, uses dataPath (default: a new empty folder
-	// under the temp folder) and the server stand-in (default: a new one; shared: another start's
-	// Server, so two users share it), registers the scenes and prefabs, loads SoloPark and runs
-	// frames until the login is done or has failed.
-	public static Host Start(string dataPath = null, object shared = null) {
-		var server = (GameServer)shared;
-		var h = new Host();
-		// a shared server is stopped by the last start that uses it
-		h.ownServer = server == null || (Current != null && Current.ownServer && Current.Server == server);
-		if (Current != null) Current.Stop(server);
+	// under the temp folder) and server (default: a new server stand-in; or another start's Server,
+	// so two users share it), registers the scenes and prefabs, loads SoloPark and runs frames until
+	// the login is done or has failed.
+	public static Host Start(string dataPath = null, GameServer server = null) {
+		var h = new Host { ownServer = server == null, ownData = dataPath == null };
+		if (Current != null) {
+			// what this start takes over from the last one is stopped when this one stops
+			if (Current.Server == server) { h.ownServer = Current.ownServer; Current.ownServer = false; }
+			if (Current.DataPath == dataPath) { h.ownData = Current.ownData; Current.ownData = false; }
+			Current.Stop();
+		}
 		Current = h;
 		Engine.Reset();
 		Engine.Log = h.OnLog;
 		// a new process: the game's state and the store connection start empty
 		foreach (FieldInfo f in typeof(DB).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType == typeof(DB)) f.SetValue(null, null);
 		foreach (FieldInfo f in typeof(Purchaser).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType.IsInterface) f.SetValue(null, null);
-		h.ownData = dataPath == null;
 		h.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "park-example", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(h.DataPath);
 		Engine.DataPath = h.DataPath;
@@ -73,13 +76,12 @@ public class Host {
 		return h;
 	}
 
-	// Stops the server stand-in this start made (unless the next start shares it) and drops the
-	// data folder it made.
-	public void Stop(GameServer next = null) {
-		if (ownServer && Server != next) Server.Stop();
-		ownServer = false;
+	// Stops the server stand-in this start made and drops the data folder it made, unless a next
+	// start took them over.
+	public void Stop() {
+		if (ownServer) Server.Stop();
 		if (ownData && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
-		ownData = false;
+		ownServer = ownData = false;
 	}
 
 	bool Settled() {
@@ -119,12 +121,14 @@ public class Host {
 				Input.SetMouse(pointer, false);
 				Input.SetTouches(new Touch { fingerId = 0, position = pointer, phase = TouchPhase.Ended });
 				break;
-			case "type": Type(w.Length < 2 ? "" : w[1], rest.Length > w[1].Length ? rest.Substring(w[1].Length + 1) : ""); break;
+			case "type": Type(w[1], rest.Length > w[1].Length ? rest.Substring(w[1].Length + 1) : ""); break;
 			case "wait":
 				for (double t = 0; t + 1e-6 < Num(w[1]); t += Engine.FrameTime) Frame();
 				break;
 			case "show": Show(); return Take();
 			case "quit": quit = true; return Take();
+			case "restart": return Start(DataPath, Server).StartOutput;
+			case "server" when rest == "stop": Server.Stop(); break;
 			default: Print("unknown command: " + w[0]); return Take();
 			}
 		} catch (IndexOutOfRangeException) {
@@ -162,8 +166,8 @@ public class Host {
 	}
 
 	void Show() {
-		UIDialog d = Find<UIDialog>(null);
-		if (d != null && Make.Get<GameObject>(d, "goDialog").activeInHierarchy) Print("dialog: " + Flat(Make.Get<Text>(d, "txQuestion").text));
+		string q = Question(Find<UIDialog>(null));
+		if (q != null) Print("dialog: " + Flat(q));
 		UIHeader h = Find<UIHeader>(null);
 		if (h != null && Make.Get<Text>(h, "txName").text != "") {
 			Print("header: " + Make.Get<Text>(h, "txName").text + "  X " + Make.Get<Text>(h, "txX").text + "  COIN " + Make.Get<Text>(h, "txCoin").text + "  STA " + Make.Get<Text>(h, "txSta").text);
@@ -197,12 +201,17 @@ public class Host {
 	void Watch() {
 		UIDialog d = Find<UIDialog>(null);
 		if (d == null) return;
-		string q = Make.Get<GameObject>(d, "goDialog").activeInHierarchy ? Make.Get<Text>(d, "txQuestion").text : null;
+		string q = Question(d);
 		if (q != null && q != shownDialog) Print("dialog: " + Flat(q));
 		shownDialog = q;
 		Panel(d, "goXtoCoin", "dialog: (COIN for X) btnCoin100 btnCoin500 btnCoin1000 btnCoin3000 btnCoinBack");
 		Panel(d, "goX", "dialog: (buy X) btnX10 btnX50 btnX100 btnX300 btnXBack");
 		Panel(d, "goReview", "review: " + Make.Get<Text>(d, "txReview01").text + " " + Make.Get<Text>(d, "txReview02").text);
+	}
+
+	// The dialog's text while it is up, else null.
+	static string Question(UIDialog d) {
+		return d != null && Make.Get<GameObject>(d, "goDialog").activeInHierarchy ? Make.Get<Text>(d, "txQuestion").text : null;
 	}
 
 	void Panel(UIDialog d, string field, string text) {
@@ -234,6 +243,7 @@ public class Host {
 
 	static KeyCode Key(string k) { return (KeyCode)Enum.Parse(typeof(KeyCode), k, true); }
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
+	// two decimals; + 0.0 prints -0 as 0
 	static double Round(float v) { return Math.Round(v, 2) + 0.0; }
 	static string Flat(string s) { return (s ?? "").Replace("\n", " / "); }
 

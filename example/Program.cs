@@ -1,16 +1,16 @@
 using System;
 
 // Starts the game (the solo park) and runs the commands read from standard input, one a line,
-// until "quit" or the end of the input; prints what each command printed.
+// until "quit" or the end of the input; prints what each command printed. After "restart" the
+// commands go to the new start (Host.Current).
 public static class Program {
 	public static int Main(string[] args) {
-		Host host = Host.Start();
-		Console.Write(host.StartOutput);
+		Console.Write(Host.Start().StartOutput);
 		string line;
-		while (!host.QuitRequested && (line = Console.ReadLine()) != null) {
-			Console.Write(host.Do(line));
+		while (!Host.Current.QuitRequested && (line = Console.ReadLine()) != null) {
+			Console.Write(Host.Current.Do(line));
 		}
-		host.Stop();
+		Host.Current.Stop();
 		return 0;
 	}
 }

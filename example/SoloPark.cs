@@ -156,7 +156,9 @@ public static class SoloPark {
 	static void Header(Transform cv) {
 		UIHeader h = Make.Child(cv, "Header").AddComponent<UIHeader>();
 		Transform g = Make.Slot(h, h.transform, "goHeader", false).transform;
-		Make.Slots(h, g, "txName", "btnName");
+		Make.Slot(h, g, "txName");
+		// shown while the look editor is open (UIController.OpenEditSkater)
+		Make.Slot(h, g, "btnName", false);
 		Make.Slot(h, g, "inputName", false);
 		Make.Slots(h, Make.Slot(h, g, "goX").transform, "txX", "btnAddX");
 		Make.Slots(h, Make.Slot(h, g, "goCoin").transform, "txCoin", "btnAddCoin");

@@ -54,6 +54,7 @@ public class ConnectTests : IDisposable {
 	public void SavedValuesComeBackAtTheNextLogin () {
 		Start ("a");
 		host.Do ("click btnMenu");
+		host.Do ("click btnEditSkater");
 		host.Do ("click btnName");
 		host.Do ("type inputName rider.1");
 		// The values that the other saves send (every save sends them all).

@@ -33,6 +33,7 @@ public class MenuTests {
 			Assert.True(Shown(hd, "goHeader"));
 			Assert.Equal(new[] { DB.instance.UserDisplayName, "20", "300", "40 / 100" }, new[] { Tx(hd, "txName"), Tx(hd, "txX"), Tx(hd, "txCoin"), Tx(hd, "txSta") });
 
+			h.Do("click btnEditSkater");
 			string name = DB.instance.UserDisplayName;
 			foreach (string[] bad in new[] { new[] { "", "Invalid string" }, new[] { new string('a', 33), "exceeds the specified number by 3" }, new[] { "a b!", "except alphanumeric" } }) {
 				h.Do("click btnName");
@@ -73,13 +74,12 @@ public class MenuTests {
 	[Fact]
 	public void EditTrickListsTricksWithBonusSwitchesThemAndShowsGachaRates() {
 		// a player who owns Kickflip, off, with two bonus steps
-		string dir = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
-		Host h = Host.Start(dir);
+		Host h = Host.Start();
 		int kick = Array.FindIndex(DB.instance.dbTrick.TrickInfoes, t => t.Name == "Kickflip" && t.Type != TrickInfo.TrickType.NOLLIE);
 		DB.instance.dbTrick.Tricks[kick] = -3;
 		DB.instance.dbTrick.SaveInactives();
 		h.Do("wait 0.5");
-		h = Host.Start(dir, h.Server);
+		h = Host.Start(h.DataPath, h.Server);
 		try {
 			h.Do("click btnMenu");
 			h.Do("click btnEditTrick");
@@ -106,7 +106,6 @@ public class MenuTests {
 			Assert.Empty(h.Faults);
 		} finally {
 			h.Stop();
-			Directory.Delete(dir, true);
 		}
 	}
 
@@ -275,12 +274,11 @@ public class MenuTests {
 
 	[Fact]
 	public void ReviewAtStartQuitAtTopAndClassLine() {
-		string dir = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
-		Host h = Host.Start(dir);
+		Host h = Host.Start();
 		Assert.False(Shown(Ui.dialog, "goReview"));
 		DB.instance.CurrentEx = 101;
 		DB.instance.connect.SaveEx(null, null);
-		h = Host.Start(dir, h.Server);
+		h = Host.Start(h.DataPath, h.Server);
 		try {
 			Assert.Contains("review: ", h.StartOutput);
 			Assert.Equal(1, DB.instance.NumAsk);
@@ -299,7 +297,6 @@ public class MenuTests {
 			Assert.Empty(h.Faults);
 		} finally {
 			h.Stop();
-			Directory.Delete(dir, true);
 		}
 	}
 

@@ -27,7 +27,7 @@ public class ParkTests : IDisposable {
 		host = Host.Start(dir);
 		server = host.Server;
 	}
-	void Restart() { host = Host.Start(dir, server); }
+	void Restart() { host = Host.Start(dir, (Server.GameServer)server); }
 
 	ParkEditor Editor { get { return UnityEngine.Object.FindObjectsOfType<ParkEditor>()[0]; } }
 	Transform Piece(string name) { return Editor.transform.Find(name); }
