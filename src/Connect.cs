@@ -14,8 +14,7 @@ using UnityEngine.UI;
 /// </summary>
 public class Connect : MonoBehaviour {
 
-	// Base address of the server, e.g. "http://127.0.0.1:5000/" (added: the scene sets it; no
-	// address is written into the code).
+	// Base address of the server, e.g. "http://127.0.0.1:5000/"; the scene sets it.
 	public string ServerUrl = "";
 
 	// Called when AutoLogin has logged in and loaded the user's values into DB.
@@ -91,8 +90,7 @@ public class Connect : MonoBehaviour {
 	// Coroutine started by ProgressManager while DB.UserID is empty: logs in with the ID kept in
 	// ZDatabase, or registers a new user and keeps its ID; loads the user's values into DB (UserID,
 	// names, coins, EX, X, stamina (first start only), wear, tricks, unlocked pieces, rank history,
-	// visitors, time gap);
-	// then ActionSuccessLogin or ActionFailedLogin.
+	// visitors, time gap); then ActionSuccessLogin or ActionFailedLogin.
 	public IEnumerator AutoLogin () {
 		string id = ZDatabase.Get (KeyUserID);
 		bool isNew = string.IsNullOrEmpty (id);
@@ -223,7 +221,7 @@ public class Connect : MonoBehaviour {
 		getImage (image, "face", userName);
 	}
 
-	// Uploads a picture of the user: kind "face" or "park", png bytes (added: PictureController).
+	// Uploads a picture of the user (PictureController): kind "face" or "park", png bytes.
 	public void SaveImage (string kind, byte[] png, Action onSuccess, Action onFailed) {
 		WWWForm form = idForm ();
 		form.AddField ("kind", kind);

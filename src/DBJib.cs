@@ -51,7 +51,7 @@ public class DBJib {
 		return JsonParkMy;
 	}
 
-	// Stores a fetched park JSON as park parkID (1 or 2) (added: Connect.GetParkJson hands it in).
+	// Stores a park JSON fetched by Connect.GetParkJson as park parkID (1 or 2).
 	public void SetJsonPark (int parkID, string json) {
 		if (parkID == 1) {
 			jsonOther = json;
@@ -86,23 +86,23 @@ public class DBJib {
 		}
 	}
 
-	// n more of piece idp bought: Stock + n and Remain + n (added: DB.UnlockJibSave calls it, with
-	// n = -1 when the purchase could not be saved).
+	// n more of piece idp bought: Stock + n and Remain + n (DB.UnlockJibSave; n = -1 when the
+	// purchase could not be saved).
 	public void UnlockJib (int idp, int n = 1) {
 		int old;
 		unlocked.TryGetValue (idp, out old);
 		setUnlocked (idp, old + n);
 	}
 
-	// No piece is placed (added: a new deploy of the own park, a new scene): Remain = Stock.
+	// No piece is placed (a new deploy of the own park): Remain = Stock.
 	public void ResetRemain () {
 		foreach (JibStockInfo s in stocks.Values) {
 			s.Remain = s.Stock;
 		}
 	}
 
-	// The bought pieces as a string, "id:count" comma separated, e.g. "31:2,500:1"; read by Connect
-	// to save and set by it at login (added).
+	// The bought pieces as a string, "id:count" comma separated, e.g. "31:2,500:1"; Connect saves
+	// it and sets it at login.
 	public string StrUnlock {
 		get {
 			List<string> list = new List<string> ();

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 
 /// <summary>
 /// The trick table (DB.instance.dbTrick): every trick, the ones the player owns and their on/off
@@ -46,7 +45,7 @@ public class DBTrick {
 	};
 
 	// The first ID the gacha doesn't give (UIEditTrick's gacha list stops at it).
-	public const int GachaEnd = 123;
+	const int GachaEnd = 123;
 	// The ollie, the trick every skater has.
 	const int IdOllie = 123;
 	// The coffin (GetTrickInfo(999)), not in TrickInfoes.
@@ -74,8 +73,7 @@ public class DBTrick {
 		}
 	}
 
-	// Every trick; the index is its ID. IDs below 123 are sorted by Star, 5 down to 1, with every
-	// star present (UIEditTrick's gacha list stops at ID 123).
+	// Every trick; the index is its ID.
 	public TrickInfo[] TrickInfoes;
 	// Per trick ID, as long as TrickInfoes: 0 not owned; > 0 on, < 0 off; |n| - 1 is the number of
 	// 10% score bonus steps (one per extra copy from the gacha). Connect loads and saves it.
@@ -86,8 +84,8 @@ public class DBTrick {
 	// Bots in the own park use this list too, so it is refilled in place.
 	public List<TrickInfo> queueTrickA = new List<TrickInfo> ();
 
-	// Tricks as text, its numbers comma separated in ID order (added: Connect loads and saves it,
-	// SaveInactives keeps it locally). Setting takes the numbers given, by index.
+	// Tricks as text, its numbers comma separated in ID order (Connect saves and loads it, it is
+	// kept locally). Setting takes the numbers given, by index.
 	public string StrTricks {
 		get { return string.Join (",", Tricks); }
 		set {

@@ -139,11 +139,9 @@ public class SkaterGrind : MonoBehaviour {
 	// The player grinds the grind tricks that are on in turn; a bot any grind trick.
 	TrickInfo pickTrick () {
 		DBTrick db = DB.instance.dbTrick;
-		var list = new List<TrickInfo> ();
-		if (db.TrickInfoes == null || db.Tricks == null)
-			return null;
+		List<TrickInfo> list = new List<TrickInfo> ();
 		foreach (TrickInfo ti in db.TrickInfoes) {
-			if (ti.Type == TrickInfo.TrickType.GRIND && (skater.IsAi || (ti.ID < db.Tricks.Length && db.Tricks [ti.ID] > 0)))
+			if (ti.Type == TrickInfo.TrickType.GRIND && (skater.IsAi || db.Tricks [ti.ID] > 0))
 				list.Add (ti);
 		}
 		if (list.Count == 0)

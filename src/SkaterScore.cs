@@ -50,7 +50,7 @@ public class SkaterScore : MonoBehaviour {
 	public void SetTrick (TrickInfo t) {
 		int add = 0;
 		int[] tricks = DB.instance.dbTrick.Tricks;
-		if (!skater.IsAi && tricks != null && t.ID >= 0 && t.ID < tricks.Length) {
+		if (!skater.IsAi && t.ID < tricks.Length) {
 			add = System.Math.Max (0, Mathf.Abs (tricks [t.ID]) - 1);
 			if (t.Type == TrickInfo.TrickType.AIR || t.Type == TrickInfo.TrickType.NOLLIE)
 				add -= System.Math.Max (0, DB.instance.dbTrick.GetMinusNum ());

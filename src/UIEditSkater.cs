@@ -24,10 +24,6 @@ public class UIEditSkater : MonoBehaviour {
 	private Dictionary<string, int> chosen = new Dictionary<string, int>();
 	private Dictionary<string, int> saved = new Dictionary<string, int>();
 
-	private void Awake() {
-		if (goRoot == null) build();
-	}
-
 	// Choices of a part: 7 persons, 4 pants (SkaterEdit), 10 of every other part and color.
 	private static int count(string key) {
 		return key == "person" ? 7 : key == "pants" ? 4 : 10;
@@ -71,7 +67,7 @@ public class UIEditSkater : MonoBehaviour {
 	}
 
 	// Opens (true) or closes the root menu; closing shows the saved wear again if not paid.
-	public void ShowRootMenu (bool isShow) {
+	public void ShowRootMenu(bool isShow) {
 		gameObject.SetActive(true);
 		if (goRoot == null) build();
 		if (isShow) {
@@ -87,17 +83,17 @@ public class UIEditSkater : MonoBehaviour {
 	}
 
 	// The root menu is shown (false while a thumbnail list replaces it: UIController tests this first).
-	public bool IsActive () {
+	public bool IsActive() {
 		return goRoot != null && goRoot.activeInHierarchy;
 	}
 
 	// A part's thumbnail list is open.
-	public bool IsThmActive () {
+	public bool IsThmActive() {
 		return goThm != null && goThm.activeInHierarchy;
 	}
 
 	// From a thumbnail list back to the root menu.
-	public void BackRoot () {
+	public void BackRoot() {
 		goThm.SetActive(false);
 		goRoot.SetActive(true);
 	}
@@ -133,7 +129,7 @@ public class UIEditSkater : MonoBehaviour {
 	}
 
 	// Marks the chosen thumbnail of every part (DB.Textures form).
-	public void SetAllSelector (Dictionary<string, int> textures) {
+	public void SetAllSelector(Dictionary<string, int> textures) {
 		chosen = new Dictionary<string, int>(textures);
 		if (goRoot != null) mark();
 	}

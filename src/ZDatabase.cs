@@ -20,13 +20,13 @@ public static class ZDatabase {
 		return JsonSerializer.Deserialize<Dictionary<string, string>> (File.ReadAllText (path));
 	}
 
-	// The stored value of key, or null when there is none (added: DB and Connect read their fields).
+	// The stored value of key, or null when there is none (DB, DBTrick, Connect).
 	public static string Get (string key) {
 		string v;
 		return load ().TryGetValue (key, out v) ? v : null;
 	}
 
-	// Stores value under key at once (added: DB and Connect write their fields).
+	// Stores value under key at once.
 	public static void Set (string key, string value) {
 		Dictionary<string, string> d = load ();
 		d[key] = value;
