@@ -11,13 +11,14 @@ public class BattleTests : IDisposable {
 	Host host;
 	string dir;
 
-	// A kept start (dir) shares its server with the next start, which does not stop it.
+	// The last start stops the server that the first made (the next start takes it over).
 	public void Dispose() {
 		host.Stop();
-		if (dir == null) return;
-		host.Server.GetType().GetMethod("Stop").Invoke(host.Server, null);
-		Directory.Delete(dir, true);
+		if (dir != null) Directory.Delete(dir, true);
 	}
+
+	// The server's clock set to that hour of UTC (the park swap is from 23:55 to 0:05).
+	static TimeSpan At(double hour) { return TimeSpan.FromHours(hour) - DateTime.UtcNow.TimeOfDay; }
 
 	static T One<T>() where T : UnityEngine.Object { return UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault(); }
 
@@ -37,6 +38,7 @@ public class BattleTests : IDisposable {
 	public void BattleRunsFromEntryToResultAndItsExComesBack() {
 		dir = Path.Combine(Path.GetTempPath(), "battle-tests", Guid.NewGuid().ToString("N"));
 		host = Host.Start(dir);
+		host.Server.ClockOffset = At(12);
 		int ex = DB.instance.CurrentEx, sta;
 		Assert.Contains("10 skaters online battle", Enter(out sta));
 
@@ -122,7 +124,8 @@ public class BattleTests : IDisposable {
 	[Fact]
 	public void LeavingBeforeTheStartAsksAndGoesBackAndUnderThirtyStaminaOnlineIsRefused() {
 		host = Host.Start();
-		for (int n = 0; n < 3; n++) {
+		host.Server.ClockOffset = At(12);
+		for (int n = 0; n < 2; n++) {
 			int sta;
 			Enter(out sta);
 			Assert.Equal(sta - 29, DB.instance.CurrentSta);
@@ -140,6 +143,7 @@ public class BattleTests : IDisposable {
 			Assert.Equal(ClientState.PeerCreated, PhotonNetwork.connectionStateDetailed);
 			Assert.Empty(DB.instance.CurrentRankHistory);
 		}
+		DB.instance.CurrentSta = 29;
 		int left;
 		Assert.Contains("Sorry, your stamina are not enough.", Enter(out left));
 		Assert.True(left < 30);
@@ -151,8 +155,7 @@ public class BattleTests : IDisposable {
 	[Fact]
 	public void OnlineIsRefusedInTheServersMaintenanceWindow() {
 		host = Host.Start();
-		// the server's clock at 0:00 UTC, amid the park swap (23:55 to 0:05)
-		host.Server.ClockOffset = -DateTime.UtcNow.TimeOfDay;
+		host.Server.ClockOffset = At(0);
 		int sta;
 		Assert.Contains("We are replacing park facilities now", Enter(out sta));
 		Assert.Equal(sta, DB.instance.CurrentSta);

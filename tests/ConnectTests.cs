@@ -25,6 +25,9 @@ public class ConnectTests : IDisposable {
 		return host;
 	}
 
+	static UIController Ui { get { return UnityEngine.Object.FindObjectsOfType<UIController> () [0]; } }
+	static string Tx (Component c, string field) { return Make.Get<Text> (c, field).text; }
+
 	// Runs a request to its end: true when its success callback ran, false when the failure one did.
 	static bool Call (Action<Action, Action> request) {
 		int ok = 0, ng = 0;
@@ -80,12 +83,16 @@ public class ConnectTests : IDisposable {
 		Assert.Empty (host.Faults);
 	}
 
+	// Also the menu's OTHER PARK (New and Pick lists, popup, there and back) and VISITOR jobs.
 	[Fact]
 	public void ReleasedParkIsListedVisitedAndTheOwnerSeesTheVisit () {
 		Start ("owner");
 		string owner = DB.instance.UserID, ownerPark = DB.instance.dbJib.JsonParkMy;
 		int ex = DB.instance.CurrentEx;
-		foreach (string c in new[] { "click btnMenu", "click btnEditPark", "click btnRelease", "click btnOk", "click btnCapture", "wait 2", "click btnOk", "click btnEnd" }) host.Do (c);
+		host.Do ("click btnMenu");
+		host.Do ("click btnVisitor");
+		Assert.Equal ("Let's release the park", Tx (Ui.uiVisitor, "txCloseA"));
+		foreach (string c in new[] { "key Escape", "click btnEditPark", "click btnRelease", "click btnOk", "click btnCapture", "wait 2", "click btnOk", "click btnEnd" }) host.Do (c);
 		Assert.False (DB.instance.IsParkClose ());
 
 		Start ("visitor");
@@ -101,21 +108,35 @@ public class ConnectTests : IDisposable {
 		Assert.Equal (48, thumb.transform.parent.childCount);
 		Assert.NotNull (thumb.sprite.texture);
 		Assert.Contains ("skater_" + owner.Substring (0, 4), host.Do ("click thmPark(Clone)") + host.Do ("show"));
+		Assert.True (Ui.uiPopGoPark.IsPop ());
+		host.Do ("click btnTabPick");
+		Assert.Contains (DB.instance.ListParkInfoPick, p => p [0] == owner);
 		host.Do ("click btnGoPark");
 		Assert.Equal (DB.GameMode.OTHERPARK, DB.instance.gameMode);
+		Assert.Equal (1, DB.instance.ParkID);
+		Assert.Equal (owner, DB.instance.CurrentParkOwnerName);
+		Assert.False (Ui.IsMenu ());
 		Assert.Equal (ownerPark, DB.instance.dbJib.GetJsonPark (1));
 		// The EX the visitor earns there is shared (Skater calls this after SaveEx).
 		DB.instance.connect.Visit (5);
 		host.Do ("wait 1");
+		foreach (string c in new[] { "click btnMenu", "click btnGoMy", "wait 1" }) host.Do (c);
+		Assert.Equal (DB.GameMode.MYPARK, DB.instance.gameMode);
+		Assert.Equal (0, DB.instance.ParkID);
+		Assert.Empty (host.Faults);
 
 		string shown = Start ("owner").Do ("click btnMenu") + host.Do ("show");
 		Assert.Contains ("1 skater came to my park. / Got 6 EX.", shown);
 		Assert.Equal (ex + 6, DB.instance.CurrentEx);
 		shown = host.Do ("click btnVisitor") + host.Do ("show");
 		Assert.Contains ("skater_" + visitor.Substring (0, 4), shown);
+		Assert.False (Make.Get<GameObject> (Ui.uiVisitor, "goClose").activeInHierarchy);
+		Assert.Equal ("1", Tx (Ui.uiVisitor, "txVisitorNum"));
 		VisitorInfo v = DB.instance.Visitors.Single ();
 		Assert.Equal (new object[] { visitor, 6, false }, new object[] { v.VisitorName, v.Ex, v.IsOpen });
-		Image face = UnityEngine.Object.FindObjectsOfType<UIVisitorBar> ().Single ().GetComponentsInChildren<Image> ().First (i => i.name == "imgFace");
+		UIVisitorBar row = UnityEngine.Object.FindObjectsOfType<UIVisitorBar> ().Single ();
+		Assert.Equal (v.VisitorDisplayName, Tx (row, "txName"));
+		Image face = row.GetComponentsInChildren<Image> ().First (i => i.name == "imgFace");
 		Assert.Equal (Screen.height / 2, face.sprite.texture.width);
 
 		// Seen once: the next login brings no new visitors.

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -59,12 +58,6 @@ public class MenuTests {
 			Assert.Equal(400, DB.instance.CurrentCoin);
 			Assert.Equal(5, DB.instance.GetTotalX());
 			Assert.Equal("400", Tx(hd, "txCoin"));
-
-			h.Do("click btnOk");
-			Assert.Contains("(buy X)", h.Do("click btnAddX"));
-			h.Do("click btnX10");
-			Assert.Contains("dialog: Purchase processing has been interrupted.", h.Do("click btnYes"));
-			Assert.Equal(5, DB.instance.GetTotalX());
 			Assert.Empty(h.Faults);
 		} finally {
 			h.Stop();
@@ -155,50 +148,6 @@ public class MenuTests {
 			h.Stop();
 		}
 	}
-
-	[Fact]
-	public void OtherParkListsGoesThereAndBackAndVisitorsSeeTheVisit() {
-		string dirB = Path.Combine(Path.GetTempPath(), "menu-" + Guid.NewGuid().ToString("N"));
-		Host b = Host.Start(dirB);
-		try {
-			string bId = DB.instance.UserID, bName = DB.instance.UserDisplayName;
-			Run(b, "click btnMenu", "click btnVisitor");
-			Assert.Equal("Let's release the park", Tx(Ui.uiVisitor, "txCloseA"));
-			Run(b, "key Escape", "click btnEditPark", "click btnRelease", "click btnOk", "click btnCapture", "wait 2");
-			Assert.False(DB.instance.IsParkClose());
-
-			Host a = Host.Start(null, b.Server);
-			Run(a, "click btnMenu", "click btnGoOther");
-			Assert.Equal(new[] { bId, bName }, new[] { DB.instance.ListParkInfoNew[0][0], DB.instance.ListParkInfoNew[0][1] });
-			Run(a, "click thmPark(Clone) 1");
-			Assert.True(Ui.uiPopGoPark.IsPop());
-			Assert.Equal(bName, Tx(Ui.uiPopGoPark, "txName"));
-			Run(a, "click btnTabPick");
-			Assert.Contains(DB.instance.ListParkInfoPick, p => p[0] == bId);
-			Run(a, "click btnGoPark", "wait 1");
-			Assert.Equal(DB.GameMode.OTHERPARK, DB.instance.gameMode);
-			Assert.Equal(1, DB.instance.ParkID);
-			Assert.Equal(bId, DB.instance.CurrentParkOwnerName);
-			Assert.False(Ui.IsMenu());
-			Run(a, "click btnMenu", "click btnGoMy", "wait 1");
-			Assert.Equal(DB.GameMode.MYPARK, DB.instance.gameMode);
-			Assert.Equal(0, DB.instance.ParkID);
-			Assert.Empty(a.Faults);
-
-			b = Host.Start(dirB, a.Server);
-			Run(b, "click btnMenu", "click btnVisitor");
-			Assert.False(Shown(Ui.uiVisitor, "goClose"));
-			UIVisitorBar row = UnityEngine.Object.FindObjectsOfType<UIVisitorBar>()[0];
-			Assert.Equal(DB.instance.Visitors[0].VisitorDisplayName, Tx(row, "txName"));
-			Assert.Equal("1", Tx(Ui.uiVisitor, "txVisitorNum"));
-			Assert.Empty(b.Faults);
-		} finally {
-			b.Stop();
-			Directory.Delete(dirB, true);
-		}
-	}
-
-	static void Run(Host host, params string[] commands) { foreach (string c in commands) host.Do(c); }
 
 	[Fact]
 	public void ExGivesStaminaCoinAndXOrRefuses() {

@@ -5,19 +5,17 @@ using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 // Issue 6: the park editor, as a user works it through the example's host (taps and drags on the
 // screen at the points where the camera shows the pieces and handles).
 public class ParkTests : IDisposable {
 	Host host;
-	object server;
 	string dir;
 
+	// The last start stops the server that the first made (Restart takes it over).
 	public void Dispose() {
 		if (host != null) host.Stop();
-		if (server != null) server.GetType().GetMethod("Stop").Invoke(server, null);
 		if (dir != null) Directory.Delete(dir, true);
 	}
 
@@ -25,9 +23,8 @@ public class ParkTests : IDisposable {
 	void StartKept() {
 		dir = Path.Combine(Path.GetTempPath(), "park-tests", Guid.NewGuid().ToString("N"));
 		host = Host.Start(dir);
-		server = host.Server;
 	}
-	void Restart() { host = Host.Start(dir, (Server.GameServer)server); }
+	void Restart() { host = Host.Start(dir, host.Server); }
 
 	ParkEditor Editor { get { return UnityEngine.Object.FindObjectsOfType<ParkEditor>()[0]; } }
 	Transform Piece(string name) { return Editor.transform.Find(name); }
@@ -85,15 +82,10 @@ public class ParkTests : IDisposable {
 	}
 
 	[Fact]
-	public void EditParkOpensTheDesignCamera() {
+	public void EditParkOpensTheDesignCameraAndAddPlacesAPieceFreeFromStockThenForCoinsOrRefuses() {
 		Design();
 		Assert.Equal(CameraController.ModeCamera.DESIGN, UnityEngine.Object.FindObjectsOfType<CameraController>()[0].mode);
 		Assert.True(Editor.OnDesign);
-	}
-
-	[Fact]
-	public void AddPlacesAPieceFreeFromStockThenForCoinsAndRefusesWithTooFewCoins() {
-		Design();
 		JibStockInfo s = DB.instance.dbJib.GetStockInfo(30);
 		int n = Count, coins = DB.instance.CurrentCoin;
 		Add(30);
@@ -186,22 +178,6 @@ public class ParkTests : IDisposable {
 	}
 
 	[Fact]
-	public void UndoAndRedoTakeTheLastChangeBackAndAgain() {
-		Design();
-		Transform box = Piece("002_005");
-		Vector3 p = box.position;
-		Tap(box.position + Vector3.up);
-		DragHandle("cursorMove/colMoveX", Vector3.right, 6);
-		Vector3 moved = box.position;
-		TapGround();
-		host.Do("click btnUndo");
-		Assert.Equal(p, box.position);
-		host.Do("click btnRedo");
-		Assert.Equal(moved, box.position);
-		Assert.Empty(host.Faults);
-	}
-
-	[Fact]
 	public void SaveRewritesTheParkFile() {
 		Design();
 		string path = DB.instance.GetParkJsonPath(), before = File.ReadAllText(path);
@@ -236,9 +212,10 @@ public class ParkTests : IDisposable {
 	}
 
 	// Undo of an added piece parks it (y = -100) and gives its stock back, redo takes both again; a
-	// handle touched without a drag records no step; a new change drops the steps undone.
+	// handle touched without a drag records no step; a new change drops the steps undone; undo and
+	// redo of a move.
 	[Fact]
-	public void UndoOfAnAddParksThePieceAndANewChangeDropsTheRedo() {
+	public void UndoAndRedoOfAnAddAndOfAMoveAndANewChangeDropsTheRedo() {
 		Design();
 		Add(30);
 		Transform added = Editor.SelectTransform;
@@ -252,12 +229,19 @@ public class ParkTests : IDisposable {
 		Assert.Equal(0, s.Remain);
 		host.Do("click btnUndo");
 		Transform box = Piece("002_005");
+		Vector3 p = box.position;
 		Tap(box.position + Vector3.up);
 		Tap(Editor.transform.Find("cursorMove/colMoveX").position);
 		Assert.True(Editor.jibList.IsRedo());
 		DragHandle("cursorMove/colMoveX", Vector3.right, 6);
 		Assert.False(Editor.jibList.IsRedo());
 		Assert.Equal(1, Editor.jibList.GetActionCount());
+		Vector3 moved = box.position;
+		TapGround();
+		host.Do("click btnUndo");
+		Assert.Equal(p, box.position);
+		host.Do("click btnRedo");
+		Assert.Equal(moved, box.position);
 		Assert.Empty(host.Faults);
 	}
 

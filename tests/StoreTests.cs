@@ -7,10 +7,7 @@ using Xunit;
 
 // Buying X: header, X 10, yes. The store stand-in answers unpaid unless the test's own call pays.
 public class StoreTests {
-	// A new process: the store connection that Purchaser keeps in statics starts empty too.
 	static Host Start () {
-		foreach (string f in new[] { "m_StoreController", "m_StoreExtensionProvider" })
-			typeof (CompleteProject.Purchaser).GetField (f, BindingFlags.NonPublic | BindingFlags.Static).SetValue (null, null);
 		Host h = Host.Start ();
 		h.Do ("click btnMenu");
 		return h;
