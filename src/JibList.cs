@@ -143,9 +143,9 @@ public class JibList : MonoBehaviour {
 		return n;
 	}
 
-	// Parses "x,y,z" (parentheses and spaces allowed, '.' as decimal point) as FileJson writes it.
+	// Parses "x,y,z" ('.' as decimal point) as FileJson writes it.
 	public Vector3 strToVec (string str) {
-		string[] s = str.Trim('(', ')', ' ').Split(',');
+		string[] s = str.Split(',');
 		return new Vector3(float.Parse(s[0], CultureInfo.InvariantCulture), float.Parse(s[1], CultureInfo.InvariantCulture), float.Parse(s[2], CultureInfo.InvariantCulture));
 	}
 
