@@ -5,10 +5,8 @@ using System.Collections.Generic;
 namespace UnityStandardAssets.CrossPlatformInput {
 	public static class CrossPlatformInputManager {
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
-		public static float GetAxis(string name) { return GetAxisRaw(name); }
 		public static float GetAxisRaw(string name) { float v; return axes.TryGetValue(name, out v) ? v : 0; }
 		public static void SetAxis(string name, float value) { axes[name] = value; }
-		public static void SetAxisZero(string name) { axes.Remove(name); }
 		internal static void Reset() { axes.Clear(); }
 	}
 }

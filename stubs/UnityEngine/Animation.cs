@@ -2,78 +2,55 @@
 //
 // The host gives an Animator its clips:
 //   AnimationClip clip = animator.AddClip("ollie", 0.8f, false);   // state name, length (s), loops
-//   clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "actRandingEnd" });
+//   clip.AddEvent(new AnimationEvent { time = 0.5f, functionName = "RandingEnd" });
 // A state without a clip plays as a 1 s clip that does not loop and has no events.
-// Play/CrossFade switch at once (CrossFade does not blend); Play of the state already playing does
-// not restart it unless a normalizedTime is given. Each frame after the coroutines the playing state
-// advances by Time.deltaTime * speed / length in normalized time, which keeps growing past 1 (the
-// whole part counts the loops). An event fires when playback passes its time (an event at 0 fires
-// on the first frame): once for a clip that does not loop, on every pass for one that loops
-// (clip.isLooping). It calls that function by name, with its parameter when the function takes
-// one (string, int, float, an Object or the AnimationEvent), on every MonoBehaviour of the
-// Animator's GameObject that has it.
+// CrossFade switches at once (no blending) and plays the state from the normalizedTime given.
+// Each frame after the coroutines the playing state advances by Time.deltaTime * speed / length in
+// normalized time, which keeps growing past 1 (the whole part counts the loops). An event fires
+// when playback passes its time (an event at 0 fires on the first frame): once for a clip that
+// does not loop, on every pass for one that loops. It calls that function by name on every
+// MonoBehaviour of the Animator's GameObject that has it.
 using System.Collections.Generic;
 
 namespace UnityEngine {
 	public sealed class AnimationEvent {
 		public float time;
 		public string functionName;
-		public string stringParameter;
-		public int intParameter;
-		public float floatParameter;
-		public Object objectReferenceParameter;
 	}
 
 	public sealed class AnimationClip : Object {
-		readonly List<AnimationEvent> list = new List<AnimationEvent>();
-		public float length = 1;
-		public bool isLooping;
-		public AnimationEvent[] events { get { return list.ToArray(); } }
-		public void AddEvent(AnimationEvent e) { list.Add(e); }
-	}
-
-	public sealed class RuntimeAnimatorController : Object {
-		internal List<AnimationClip> clips = new List<AnimationClip>();
-		public AnimationClip[] animationClips { get { return clips.ToArray(); } }
+		internal readonly List<AnimationEvent> events = new List<AnimationEvent>();
+		internal float length = 1;
+		internal bool isLooping;
+		public void AddEvent(AnimationEvent e) { events.Add(e); }
 	}
 
 	public struct AnimatorStateInfo {
-		internal string state;
 		public float normalizedTime { get; internal set; }
-		public float length { get; internal set; }
-		public bool loop { get; internal set; }
-		public bool IsName(string name) { return state == name; }
 	}
 
 	public class Animator : Behaviour {
 		public float speed = 1;
-		public RuntimeAnimatorController runtimeAnimatorController = new RuntimeAnimatorController();
-		string state;
+		List<AnimationClip> clips = new List<AnimationClip>();
 		AnimationClip clip;
 		float time;
 		bool fresh;
 
 		public AnimationClip AddClip(string state, float length = 1, bool loop = false) {
-			runtimeAnimatorController.clips.RemoveAll(c => c.name == state);
+			clips.RemoveAll(c => c.name == state);
 			var c = new AnimationClip { name = state, length = length, isLooping = loop };
-			runtimeAnimatorController.clips.Add(c);
+			clips.Add(c);
 			return c;
 		}
 
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity) {
-			if (stateName == state && float.IsNegativeInfinity(normalizedTime)) return;
-			state = stateName;
-			clip = runtimeAnimatorController.clips.Find(c => c.name == stateName) ?? new AnimationClip { name = stateName };
-			time = float.IsNegativeInfinity(normalizedTime) ? 0 : normalizedTime;
+		public void CrossFade(string stateName, float transitionDuration, int layer, float normalizedTime) {
+			clip = clips.Find(c => c.name == stateName) ?? new AnimationClip { name = stateName };
+			time = normalizedTime;
 			fresh = true;
-		}
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1, float normalizedTime = float.NegativeInfinity) {
-			Play(stateName, layer, normalizedTime);
 		}
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) {
-			if (clip == null) return new AnimatorStateInfo { state = "", length = 1 };
-			return new AnimatorStateInfo { state = state, normalizedTime = time, length = clip.length, loop = clip.isLooping };
+			return new AnimatorStateInfo { normalizedTime = clip == null ? 0 : time };
 		}
 
 		internal void Advance(float dt) {
@@ -95,15 +72,7 @@ namespace UnityEngine {
 		}
 
 		void Fire(AnimationEvent e) {
-			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) {
-				System.Reflection.MethodInfo m = Engine.Methods(mb.GetType(), e.functionName).Find(x => x.GetParameters().Length <= 1);
-				if (m == null || mb.destroyed) continue;
-				var ps = m.GetParameters();
-				if (ps.Length == 0) { Engine.Call(mb, e.functionName); continue; }
-				System.Type t = ps[0].ParameterType;
-				Engine.Call(mb, e.functionName, t == typeof(string) ? e.stringParameter : t == typeof(int) ? e.intParameter
-					: t == typeof(float) ? e.floatParameter : t == typeof(AnimationEvent) ? (object)e : e.objectReferenceParameter);
-			}
+			foreach (MonoBehaviour mb in GetComponents<MonoBehaviour>()) if (!mb.destroyed) Engine.Call(mb, e.functionName);
 		}
 	}
 }

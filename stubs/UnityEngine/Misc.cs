@@ -32,7 +32,6 @@ namespace UnityEngine {
 		static List<Touch> touchList = new List<Touch>();
 		public static Vector3 mousePosition { get; private set; }
 
-		public static bool GetKey(KeyCode k) { return held.Contains(k); }
 		public static bool GetKeyDown(KeyCode k) { return down.Contains(k); }
 		public static bool GetKeyUp(KeyCode k) { return up.Contains(k); }
 		public static bool GetMouseButton(int button) { return button == 0 && mouse; }
@@ -40,7 +39,6 @@ namespace UnityEngine {
 		public static bool GetMouseButtonUp(int button) { return button == 0 && mouseUp; }
 		public static int touchCount { get { return touchList.Count; } }
 		public static Touch GetTouch(int index) { return touchList[index]; }
-		public static Touch[] touches { get { return touchList.ToArray(); } }
 
 		public static void SetKey(KeyCode k, bool pressed) {
 			if (pressed && held.Add(k)) down.Add(k);
@@ -79,43 +77,30 @@ namespace UnityEngine {
 
 	// Kept in Engine.DataPath/playerprefs.json, written on every change.
 	public static class PlayerPrefs {
-		sealed class Store {
-			public Dictionary<string, string> s = new Dictionary<string, string>();
-			public Dictionary<string, int> i = new Dictionary<string, int>();
-			public Dictionary<string, float> f = new Dictionary<string, float>();
-		}
-		static Store store;
-		static readonly JsonSerializerOptions opts = new JsonSerializerOptions { IncludeFields = true };
+		static Dictionary<string, string> store;
 		static string File_ { get { return Path.Combine(Engine.DataPath, "playerprefs.json"); } }
 
-		static Store Data {
+		static Dictionary<string, string> Data {
 			get {
-				if (store == null) store = File.Exists(File_) ? JsonSerializer.Deserialize<Store>(File.ReadAllText(File_), opts) : new Store();
+				if (store == null) store = File.Exists(File_) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(File_)) : new Dictionary<string, string>();
 				return store;
 			}
 		}
 		internal static void Unload() { store = null; }
-		public static void Save() {
+		static void Save() {
 			Directory.CreateDirectory(Engine.DataPath);
-			File.WriteAllText(File_, JsonSerializer.Serialize(Data, opts));
+			File.WriteAllText(File_, JsonSerializer.Serialize(Data));
 		}
 
-		public static string GetString(string key, string def = "") { string v; return Data.s.TryGetValue(key, out v) ? v : def; }
-		public static int GetInt(string key, int def = 0) { int v; return Data.i.TryGetValue(key, out v) ? v : def; }
-		public static float GetFloat(string key, float def = 0) { float v; return Data.f.TryGetValue(key, out v) ? v : def; }
-		public static void SetString(string key, string value) { Remove(key); Data.s[key] = value; Save(); }
-		public static void SetInt(string key, int value) { Remove(key); Data.i[key] = value; Save(); }
-		public static void SetFloat(string key, float value) { Remove(key); Data.f[key] = value; Save(); }
-		public static bool HasKey(string key) { return Data.s.ContainsKey(key) || Data.i.ContainsKey(key) || Data.f.ContainsKey(key); }
-		public static void DeleteKey(string key) { Remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); Save(); }
-		static void Remove(string key) { Data.s.Remove(key); Data.i.Remove(key); Data.f.Remove(key); }
+		public static string GetString(string key, string def = "") { string v; return Data.TryGetValue(key, out v) ? v : def; }
+		public static void SetString(string key, string value) { Data[key] = value; Save(); }
+		public static void DeleteAll() { store = new Dictionary<string, string>(); Save(); }
 	}
 
 	// Public fields only (no properties, no engine objects), as the engine's serializer.
 	public static class JsonUtility {
-		static readonly JsonSerializerOptions opts = Options(false), pretty = Options(true);
-		static JsonSerializerOptions Options(bool indent) {
+		static readonly JsonSerializerOptions opts = Options();
+		static JsonSerializerOptions Options() {
 			var r = new DefaultJsonTypeInfoResolver();
 			r.Modifiers.Add(ti => {
 				for (int i = ti.Properties.Count - 1; i >= 0; i--) {
@@ -123,16 +108,10 @@ namespace UnityEngine {
 					if (!(p.AttributeProvider is FieldInfo) || typeof(Object).IsAssignableFrom(p.PropertyType)) ti.Properties.RemoveAt(i);
 				}
 			});
-			return new JsonSerializerOptions { IncludeFields = true, WriteIndented = indent, TypeInfoResolver = r };
+			return new JsonSerializerOptions { IncludeFields = true, TypeInfoResolver = r };
 		}
-		public static string ToJson(object obj, bool prettyPrint = false) {
-			return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), prettyPrint ? pretty : opts);
-		}
-		public static T FromJson<T>(string json) { return (T)FromJson(json, typeof(T)); }
-		public static object FromJson(string json, Type type) {
-			if (string.IsNullOrEmpty(json)) return null;
-			return JsonSerializer.Deserialize(json, type, opts);
-		}
+		public static string ToJson(object obj) { return obj == null ? "" : JsonSerializer.Serialize(obj, obj.GetType(), opts); }
+		public static T FromJson<T>(string json) { return string.IsNullOrEmpty(json) ? default(T) : JsonSerializer.Deserialize<T>(json, opts); }
 	}
 
 	public class Texture : Object {
@@ -195,8 +174,7 @@ namespace UnityEngine {
 
 	public class Sprite : Object {
 		public Texture2D texture { get; private set; }
-		public Rect rect { get; private set; }
-		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture, rect = rect }; }
+		public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) { return new Sprite { texture = texture }; }
 	}
 
 	public class Material : Object {
@@ -230,18 +208,16 @@ namespace UnityEngine {
 
 	public class MeshRenderer : Renderer { }
 
+	// Draws nothing.
 	public class LineRenderer : Renderer {
-		Vector3[] points = new Vector3[2];
-		public void SetPosition(int index, Vector3 position) { points[index] = position; }
-		public Vector3 GetPosition(int index) { return points[index]; }
+		public void SetPosition(int index, Vector3 position) { }
 	}
 
 	public class TextMesh : Component {
 		public string text = "";
-		public Color color = Color.white;
 	}
 
-	public enum LightShadows { None, Hard, Soft }
+	public enum LightShadows { None, Soft }
 
 	public class Light : Behaviour {
 		public LightShadows shadows;
@@ -253,9 +229,7 @@ namespace UnityEngine {
 		public void Stop() { isPlaying = false; }
 	}
 
-	public class AudioClip : Object {
-		public float length = 1;
-	}
+	public class AudioClip : Object { }
 
 	// Silent: playing only sets isPlaying.
 	public class AudioSource : Behaviour {
