@@ -18,7 +18,7 @@ public static class PhotonNetwork {
 
 	// The local player's nick name.
 	public static string playerName = "";
-	// When true, a leaving player's networked objects are destroyed.
+	// Kept as set: no other player's objects exist here to clean up.
 	public static bool autoCleanUpPlayerObjects = true;
 
 	static ClientState state = ClientState.PeerCreated;

@@ -8,9 +8,9 @@ public class PhotonPlayer {
 	public int ID = -1;
 }
 
-public enum PhotonTargets { All, Others, MasterClient }
+public enum PhotonTargets { Others }
 
-public enum ClientState { PeerCreated, ConnectingToMasterserver, JoinedLobby, Joining, Joined, Leaving, Disconnected }
+public enum ClientState { PeerCreated, ConnectingToMasterserver, JoinedLobby, Joining, Joined, Leaving }
 
 [AttributeUsage (AttributeTargets.Method)]
 public class PunRPC : Attribute {

@@ -17,12 +17,9 @@
 //   Action<string, string, LogType> Engine.Log            sees every log and exception, even with
 //       logging switched off (not cleared by Reset)
 //   string Engine.DataPath                                persistentDataPath and PlayerPrefs folder
-//   string Engine.ResourcesPath                           folder of text resources (TextAsset)
 //   bool Engine.QuitRequested                             set by Application.Quit
 // Elsewhere for the host: Input.SetKey/SetMouse/SetTouches (Misc.cs), Screen.width/height,
-// CrossPlatformInputManager.SetAxis, EventSystem.pointerOverGameObject, Animator.AddClip
-// (Animation.cs), Physics.gravity and Physics.queriesHitTriggers (the project's physics settings),
-// Debug.LogException for an exception the host catches.
+// CrossPlatformInputManager.SetAxis, Animator.AddClip (Animation.cs).
 //
 // A frame: Start for behaviours that have not started, FixedUpdate and a physics step for every
 // 0.02 s of accumulated time, Update, coroutines, Invoke timers, animators (and their events),
@@ -48,7 +45,6 @@ namespace UnityEngine {
 	public static class Engine {
 		public static float FrameTime = 1f / 30f;
 		public static Action<string, string, LogType> Log;
-		public static string ResourcesPath;
 		public static bool QuitRequested;
 		static string dataPath = Path.Combine(Path.GetTempPath(), "engine-data");
 		public static string DataPath { get { return dataPath; } set { dataPath = value; PlayerPrefs.Unload(); } }
@@ -149,7 +145,7 @@ namespace UnityEngine {
 			Debug.unityLogger.logEnabled = true;
 			Physics.Reset();
 			Resources.cache.Clear();
-			Random.InitState(0);
+			Random.rng = new System.Random(0);
 		}
 		static void Kill(GameObject g) {
 			g.destroyed = true;
@@ -167,7 +163,7 @@ namespace UnityEngine {
 
 		static Dictionary<(Type, string), List<MethodInfo>> methodCache = new Dictionary<(Type, string), List<MethodInfo>>();
 
-		internal static List<MethodInfo> Methods(Type t, string name) {
+		static List<MethodInfo> Methods(Type t, string name) {
 			var key = (t, name);
 			List<MethodInfo> all;
 			if (!methodCache.TryGetValue(key, out all)) {
@@ -208,12 +204,10 @@ namespace UnityEngine {
 				if (r is IEnumerator && mb.go.activeInHierarchy) StartCoroutine(mb, (IEnumerator)r);
 				return r;
 			} catch (Exception e) {
-				LogException(e);
+				Debug.LogException(e);
 				return null;
 			}
 		}
-
-		internal static void LogException(Exception e) { Debug.LogException(e); }
 
 		// ---- lifecycle ----
 
@@ -298,7 +292,7 @@ namespace UnityEngine {
 				if (!c.routine.MoveNext()) { c.done = true; return; }
 			} catch (Exception e) {
 				c.done = true;
-				LogException(e);
+				Debug.LogException(e);
 				return;
 			}
 			object w = c.routine.Current;
@@ -396,7 +390,7 @@ namespace UnityEngine {
 			try {
 				scenes[name]();
 			} catch (Exception e) {
-				LogException(e);
+				Debug.LogException(e);
 			} finally {
 				building = false;
 			}
@@ -522,7 +516,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13 }
 
 	public static class Application {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -534,41 +528,22 @@ namespace UnityEngine {
 		public static void Quit() { Engine.QuitRequested = true; }
 	}
 
-	public class TextAsset : Object {
-		public string text { get; internal set; }
-		public byte[] bytes { get; internal set; }
-	}
-
-	// Prefabs the host registered, text files below Engine.ResourcesPath, else a blank asset.
+	// Prefabs the host registered under their path; any other asset is a blank one named after the
+	// path, the same object each time.
 	public static class Resources {
 		internal static Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		static Object Load(string path, Type type) {
+		public static T Load<T>(string path) where T : Object {
 			GameObject p;
-			if (Engine.prefabs.TryGetValue(path, out p)) {
-				if (type.IsAssignableFrom(typeof(GameObject))) return p;
-				if (typeof(Component).IsAssignableFrom(type)) return p.GetComponent(type);
-			}
-			string key = type.FullName + ":" + path;
+			if (typeof(T) == typeof(GameObject)) return Engine.prefabs.TryGetValue(path, out p) ? (T)(Object)p : null;
+			string key = typeof(T).FullName + ":" + path;
 			Object o;
-			if (cache.TryGetValue(key, out o)) return o;
-			if (type == typeof(TextAsset)) {
-				if (Engine.ResourcesPath == null) return null;
-				foreach (string ext in new[] { ".txt", ".json", ".bytes", "" }) {
-					string f = Path.Combine(Engine.ResourcesPath, path + ext);
-					if (!File.Exists(f)) continue;
-					o = new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f), bytes = File.ReadAllBytes(f) };
-					break;
-				}
-			} else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
-				return null;
-			} else {
-				o = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
+			if (!cache.TryGetValue(key, out o)) {
+				o = (Object)Activator.CreateInstance(typeof(T) == typeof(Texture) ? typeof(Texture2D) : typeof(T), true);
 				o.name = Path.GetFileName(path);
+				cache[key] = o;
 			}
-			if (o != null) cache[key] = o;
-			return o;
+			return (T)o;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}

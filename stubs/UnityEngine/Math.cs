@@ -104,7 +104,6 @@ namespace UnityEngine {
 				}
 				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
 			}
-			set { this = Euler(value); }
 		}
 		static float Wrap(float a) {
 			a %= 360f;
@@ -199,7 +198,6 @@ namespace UnityEngine {
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Tan(float f) { return (float)Math.Tan(f); }
-		public static float Atan(float f) { return (float)Math.Atan(f); }
 		public static float Atan2(float y, float x) { return (float)Math.Atan2(y, x); }
 		// the engine rounds halves to the even number
 		public static float Round(float f) { return (float)Math.Round(f); }
@@ -239,6 +237,5 @@ namespace UnityEngine {
 		public static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 	}
 }

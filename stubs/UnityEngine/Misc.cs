@@ -16,7 +16,7 @@ using System.Text.Json;
 using System.Text.Json.Serialization.Metadata;
 
 namespace UnityEngine {
-	public enum KeyCode { None = 0, Escape = 27, C = 99, F = 102, G = 103, V = 118, Z = 122 }
+	public enum KeyCode { Escape = 27, C = 99, F = 102, G = 103, V = 118, Z = 122 }
 
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 

@@ -47,19 +47,13 @@ namespace UnityEngine {
 			return l.ToArray();
 		}
 
-		public static T Instantiate<T>(T original) where T : Object { return Clone(original, null, false, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Instantiate(original, parent, false); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object {
-			return Clone(original, parent, worldPositionStays, null);
-		}
+		public static T Instantiate<T>(T original) where T : Object { return Clone(original, null, null); }
+		public static T Instantiate<T>(T original, Transform parent) where T : Object { return Clone(original, parent, null); }
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object {
-			return Instantiate(original, position, rotation, null);
-		}
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object {
-			return Clone(original, parent, false, t => { t.position = position; t.rotation = rotation; });
+			return Clone(original, null, t => { t.position = position; t.rotation = rotation; });
 		}
 
-		static T Clone<T>(T original, Transform parent, bool stays, Action<Transform> place) where T : Object {
+		static T Clone<T>(T original, Transform parent, Action<Transform> place) where T : Object {
 			if (original == null) throw new ArgumentException("The Object you want to instantiate is null.");
 			GameObject src = original is Component ? ((Component)(Object)original).gameObject : original as GameObject;
 			if (src == null) {
@@ -76,7 +70,7 @@ namespace UnityEngine {
 					if (pair.Key is Component) Cloner.CopyFields(pair.Key, pair.Value, pair.Key.GetType(), map);
 				}
 				root.name = src.name + "(Clone)";
-				if (parent != null) root.transform.SetParent(parent, stays);
+				if (parent != null) root.transform.SetParent(parent, false);
 				if (place != null) place(root.transform);
 			} finally {
 				Engine.suspend--;
@@ -181,7 +175,6 @@ namespace UnityEngine {
 		}
 
 		public Transform transform { get { return tr; } }
-		public GameObject gameObject { get { return this; } }
 		public string tag { get { return tagName; } set { tagName = value ?? "Untagged"; } }
 		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (tr.parent == null || tr.parent.gameObject.activeInHierarchy); } }
@@ -226,11 +219,7 @@ namespace UnityEngine {
 			return r;
 		}
 
-		public T GetComponent<T>() {
-			if (typeof(T) == typeof(RectTransform)) return (T)(object)Rect();
-			foreach (Component c in comps) if (c is T) return (T)(object)c;
-			return default(T);
-		}
+		public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
 		public Component GetComponent(Type t) {
 			if (t == typeof(RectTransform)) return Rect();
 			foreach (Component c in comps) if (t.IsInstanceOfType(c)) return c;
@@ -284,11 +273,10 @@ namespace UnityEngine {
 		internal GameObject go;
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return go.transform; } }
-		public string tag { get { return go.tag; } set { go.tag = value; } }
+		public string tag { get { return go.tag; } }
 		internal override string GetName() { return go.name; }
 		internal override void SetName(string n) { go.name = n; }
 		public T GetComponent<T>() { return go.GetComponent<T>(); }
-		public Component GetComponent(Type t) { return go.GetComponent(t); }
 		public T[] GetComponents<T>() { return go.GetComponents<T>(); }
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return go.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return go.GetComponentsInChildren<T>(includeInactive); }
@@ -324,7 +312,6 @@ namespace UnityEngine {
 			}
 			return Engine.StartCoroutine(this, routine);
 		}
-		public void StopCoroutine(Coroutine c) { if (c != null) c.done = true; }
 	}
 
 	public class YieldInstruction { }
@@ -346,8 +333,5 @@ namespace UnityEngine {
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 
 	// An operation that is already done when it is handed out (web requests run at once).
-	public class AsyncOperation : YieldInstruction {
-		public bool isDone { get { return true; } }
-		public float progress { get { return 1; } }
-	}
+	public class AsyncOperation : YieldInstruction { }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the game engine's physics and camera rays, plain: box colliders are oriented boxes
 // (the transform's rotation and lossy scale), spheres are spheres, capsules are boxes. Queries see
 // active, enabled colliders of scene objects (not prefabs), triggers too unless the query says
-// otherwise, and not a collider the ray starts inside; the default layer mask leaves out layer 2
+// Ignore, and not a collider the ray starts inside; the default layer mask leaves out layer 2
 // ("Ignore Raycast"). SphereCast is a ray against shapes grown by its radius. Each fixed step a
 // Rigidbody gets gravity and its forces, moves by its velocity and, if one of its solid colliders
 // sinks below the surface found by a downward ray, is put back on it and loses the velocity into
@@ -11,14 +11,12 @@ using System;
 using System.Collections.Generic;
 
 namespace UnityEngine {
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
-	public enum ForceMode { Force = 0, Acceleration = 5, Impulse = 1, VelocityChange = 2 }
+	public enum QueryTriggerInteraction { UseGlobal, Ignore }
 
 	public struct RaycastHit {
 		public Vector3 point, normal;
 		public float distance;
-		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider == null ? null : collider.attachedRigidbody; } }
+		internal Collider collider;
 		// the rigidbody's transform when the collider has one, as in the engine
 		public Transform transform {
 			get {
@@ -90,12 +88,8 @@ namespace UnityEngine {
 
 	public class CapsuleCollider : Collider {
 		public float radius = 0.5f, height = 2;
-		public int direction = 1;
-		internal override Vector3 LocalHalf() {
-			var h = new Vector3(radius, radius, radius);
-			h[direction] = Math.Max(radius, height * 0.5f);
-			return h;
-		}
+		// upright: the height along y
+		internal override Vector3 LocalHalf() { return new Vector3(radius, Math.Max(radius, height * 0.5f), radius); }
 	}
 
 	public class Rigidbody : Component {
@@ -104,41 +98,20 @@ namespace UnityEngine {
 		public bool useGravity = true, isKinematic;
 		internal Vector3 force;
 
-		public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) { AddForce(new Vector3(x, y, z), mode); }
-		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force) {
-			if (mode == ForceMode.Force) force += f / mass;
-			else if (mode == ForceMode.Acceleration) force += f;
-			else if (mode == ForceMode.Impulse) velocity += f / mass;
-			else velocity += f;
-		}
+		public void AddForce(float x, float y, float z) { AddForce(new Vector3(x, y, z)); }
+		public void AddForce(Vector3 f) { force += f / mass; }
 	}
 
 	public static class Physics {
 		public const int DefaultRaycastLayers = ~(1 << 2);
 		public const int AllLayers = ~0;
-		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
-		public static bool queriesHitTriggers = true;
+		public static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
 		static Dictionary<long, Collider[]> touching = new Dictionary<long, Collider[]>();
 
-		internal static void Reset() {
-			gravity = new Vector3(0, -9.81f, 0);
-			queriesHitTriggers = true;
-			touching.Clear();
-		}
+		internal static void Reset() { touching.Clear(); }
 
-		public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
-			RaycastHit hit;
-			return Raycast(origin, direction, out hit, maxDistance, layerMask, q);
-		}
 		public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
 			return SphereCast(origin, 0, direction, out hitInfo, maxDistance, layerMask, q);
-		}
-		public static bool Raycast(Ray ray, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
-			return SphereCast(ray.origin, 0, ray.direction, out hitInfo, maxDistance, layerMask, q);
-		}
-		public static bool Raycast(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
-			RaycastHit hit;
-			return Raycast(ray, out hit, maxDistance, layerMask, q);
 		}
 		public static bool SphereCast(Vector3 origin, float radius, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
 			List<RaycastHit> hits = Cast(origin, radius, direction, maxDistance, layerMask, q, null);
@@ -146,11 +119,8 @@ namespace UnityEngine {
 			return hits.Count > 0;
 		}
 		// nearest first
-		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
-			return Cast(ray.origin, 0, ray.direction, maxDistance, layerMask, q, null).ToArray();
-		}
-		public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction q = QueryTriggerInteraction.UseGlobal) {
-			return Cast(origin, 0, direction, maxDistance, layerMask, q, null).ToArray();
+		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity) {
+			return Cast(ray.origin, 0, ray.direction, maxDistance, DefaultRaycastLayers, QueryTriggerInteraction.UseGlobal, null).ToArray();
 		}
 
 		static IEnumerable<Collider> LiveColliders() {
@@ -161,9 +131,8 @@ namespace UnityEngine {
 			var hits = new List<RaycastHit>();
 			Vector3 d = dir.normalized;
 			if (d.sqrMagnitude == 0) return hits;
-			bool triggers = q == QueryTriggerInteraction.Collide || (q == QueryTriggerInteraction.UseGlobal && queriesHitTriggers);
 			foreach (Collider c in Engine.colliders) {
-				if ((mask & (1 << c.go.layer)) == 0 || (c.isTrigger && !triggers)) continue;
+				if ((mask & (1 << c.go.layer)) == 0 || (c.isTrigger && q == QueryTriggerInteraction.Ignore)) continue;
 				Collider.Shape s = c.World();
 				RaycastHit h;
 				if (!Hit(s, o, d, r, max, out h) || !c.Live) continue;
@@ -308,16 +277,16 @@ namespace UnityEngine {
 		}
 	}
 
-	// Plain perspective: fieldOfView is vertical, aspect from Screen.
+	// Plain perspective: a vertical field of view of 60 degrees, the aspect from Screen.
 	public class Camera : Behaviour {
-		public float fieldOfView = 60, nearClipPlane = 0.3f, farClipPlane = 1000;
+		const float fieldOfView = 60, nearClipPlane = 0.3f;
 		public static Camera main {
 			get {
 				foreach (Camera c in Engine.Live<Camera>()) if (c.isActiveAndEnabled && !c.go.prefab && c.tag == "MainCamera") return c;
 				return null;
 			}
 		}
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
+		static float aspect { get { return (float)Screen.width / Screen.height; } }
 		public Ray ScreenPointToRay(Vector3 p) {
 			float t = Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad);
 			var local = new Vector3((2 * p.x / Screen.width - 1) * t * aspect, (2 * p.y / Screen.height - 1) * t, 1);
@@ -338,8 +307,6 @@ namespace UnityEngine {
 				case "Default": return 0;
 				case "TransparentFX": return 1;
 				case "Ignore Raycast": return 2;
-				case "Water": return 4;
-				case "UI": return 5;
 				case "Glow": return 10;
 				default: return -1;
 			}

@@ -20,7 +20,6 @@ namespace UnityEngine {
 		public Transform GetChild(int i) { return kids[i]; }
 		public IEnumerator GetEnumerator() { return kids.ToArray().GetEnumerator(); }
 
-		public void SetParent(Transform p) { SetParent(p, true); }
 		public void SetParent(Transform p, bool worldPositionStays) {
 			Vector3 wp = position, ws = lossyScale;
 			Quaternion wr = rotation;
@@ -42,7 +41,7 @@ namespace UnityEngine {
 		public Vector3 localPosition { get { return lp; } set { lp = value; epoch++; } }
 		public Quaternion localRotation { get { return lr; } set { lr = value; epoch++; } }
 		public Vector3 localScale { get { return ls; } set { ls = value; epoch++; } }
-		public Vector3 localEulerAngles { get { return lr.eulerAngles; } set { localRotation = Quaternion.Euler(value); } }
+		public Vector3 localEulerAngles { get { return lr.eulerAngles; } }
 		public Vector3 position {
 			get { return par == null ? lp : par.TransformPoint(lp); }
 			set { localPosition = par == null ? value : par.InverseTransformPoint(value); }
@@ -54,9 +53,9 @@ namespace UnityEngine {
 		public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
 		public Vector3 lossyScale { get { return par == null ? ls : Vector3.Scale(par.lossyScale, ls); } }
 
-		public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-		public Vector3 right { get { return rotation * Vector3.right; } set { rotation = Quaternion.FromToRotation(Vector3.right, value); } }
-		public Vector3 up { get { return rotation * Vector3.up; } set { rotation = Quaternion.FromToRotation(Vector3.up, value); } }
+		public Vector3 forward { get { return rotation * Vector3.forward; } }
+		public Vector3 right { get { return rotation * Vector3.right; } }
+		public Vector3 up { get { return rotation * Vector3.up; } }
 
 		public Vector3 TransformPoint(Vector3 p) {
 			Vector3 local = lp + lr * Vector3.Scale(ls, p);
@@ -67,7 +66,6 @@ namespace UnityEngine {
 			l = Quaternion.Inverse(lr) * l;
 			return new Vector3(Div(l.x, ls.x), Div(l.y, ls.y), Div(l.z, ls.z));
 		}
-		public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
 
 		// By direct child name, or a "a/b" path below this one; inactive children count.
 		public Transform Find(string n) {
@@ -81,11 +79,10 @@ namespace UnityEngine {
 			return t;
 		}
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-		public void LookAt(Vector3 worldPosition, Vector3 worldUp) {
+		public void LookAt(Transform target) { LookAt(target.position); }
+		public void LookAt(Vector3 worldPosition) {
 			Vector3 d = worldPosition - position;
-			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d, worldUp);
+			if (d.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(d);
 		}
 		// about the object's own axes
 		public void Rotate(float x, float y, float z) { localRotation = lr * Quaternion.Euler(x, y, z); }
@@ -95,7 +92,7 @@ namespace UnityEngine {
 			rotation = q * rotation;
 		}
 		// along the object's own axes
-		public void Translate(float x, float y, float z) { position += TransformDirection(new Vector3(x, y, z)); }
+		public void Translate(float x, float y, float z) { position += rotation * new Vector3(x, y, z); }
 	}
 
 	public sealed class RectTransform : Transform {
