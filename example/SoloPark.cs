@@ -247,7 +247,7 @@ public static class SoloPark {
 		Make.Slot(g, g.transform, "btnOkSingle", false);
 		Transform res = Make.Slot(g, g.transform, "goResult", false).transform;
 		Make.Slot(g, res, "btnOkResult");
-		GameObject bar = Engine.FindPrefab("Prefab/ui/TrickBar");
+		GameObject bar = Resources.Load<GameObject>("Prefab/ui/TrickBar");
 		var bars = new UITrickBar[11];
 		for (int i = 0; i < bars.Length; i++) bars[i] = UnityEngine.Object.Instantiate(bar, res).GetComponent<UITrickBar>();
 		Make.Set(g, "resultBars", bars);

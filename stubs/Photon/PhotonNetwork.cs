@@ -207,7 +207,7 @@ public static class PhotonNetwork {
 	// ids are put on the prefab's view while it is copied, so the copy's Awake sees them; a prefab
 	// without a PhotonView gets one on the copy.
 	static GameObject spawn (string prefabName, Vector3 position, Quaternion rotation, int ownerId) {
-		GameObject prefab = Engine.FindPrefab (prefabName);
+		GameObject prefab = Resources.Load<GameObject> (prefabName);
 		if (prefab == null) {
 			Debug.LogError ("Failed to Instantiate prefab: " + prefabName + ". Verify the Prefab is in a Resources folder (and not in a subfolder)");
 			return null;

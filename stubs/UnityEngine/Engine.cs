@@ -7,10 +7,8 @@
 //   Engine.BeginPrefab() / Engine.EndPrefab()             every GameObject made between the two is a
 //       prefab template: no Awake/Update, not found by Find, tags or physics, kept across loads
 //   Engine.RegisterPrefab(string path, GameObject prefab)  a root made between Begin/EndPrefab,
-//       for Resources.Load<GameObject>(path) and FindPrefab; Instantiate makes live copies
-//   GameObject Engine.FindPrefab(string name)             by registered path or by prefab name
-//   float Engine.FrameTime (1/30 s); Engine.Step(float dt) one frame; Engine.Step() one FrameTime;
-//   Engine.Run(float seconds) frames of FrameTime until that much time passed
+//       for Resources.Load<GameObject>(path); Instantiate makes live copies
+//   float Engine.FrameTime (1/30 s); Engine.Step(float dt) one frame; Engine.Step() one FrameTime
 //   Engine.Reset()                                        drops every object, prefab, scene and
 //       timer, and resets time, input, screen, PlayerPrefs in memory and the game's log callbacks
 //   Engine.SendMessageToAll(string method, params object[] args)  every active MonoBehaviour
@@ -79,16 +77,6 @@ namespace UnityEngine {
 			Subtree(prefab, tree);
 			prefabDepth++;
 			try { FillBlanks(tree); } finally { prefabDepth--; }
-		}
-		public static GameObject FindPrefab(string name) {
-			GameObject p;
-			if (prefabs.TryGetValue(name, out p)) return p;
-			foreach (GameObject g in prefabs.Values) if (g.name == name) return g;
-			return null;
-		}
-
-		public static void Run(float seconds) {
-			for (double t = 0; t + 1e-6 < seconds; t += FrameTime) Step(FrameTime);
 		}
 		public static void Step() { Step(FrameTime); }
 		public static void Step(float dt) {
