@@ -20,7 +20,7 @@ public class Host {
 	// The server stand-in in use and its address; the start that made it (or the last start that
 	// took it over) stops it.
 	public GameServer Server;
-	public string ServerUrl;
+	public string ServerUrl { get { return Server.Url; } }
 	// persistentDataPath and the PlayerPrefs folder of this start.
 	public string DataPath;
 	// What the start printed (the dialogs while logging in).
@@ -61,7 +61,6 @@ public class Host {
 		Directory.CreateDirectory(h.DataPath);
 		Engine.DataPath = h.DataPath;
 		h.Server = server ?? GameServer.Start();
-		h.ServerUrl = h.Server.Url;
 
 		Engine.RegisterScene("SoloPark", SoloPark.Build);
 		Engine.RegisterScene("BattlePark", BattlePark.Build);

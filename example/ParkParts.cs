@@ -79,20 +79,17 @@ public static class ParkParts {
 		return go;
 	}
 
-	static BoxCollider box(GameObject go, Vector3 size, Vector3 center, bool trigger) {
+	static void box(GameObject go, Vector3 size, Vector3 center, bool trigger) {
 		var col = go.AddComponent<BoxCollider>();
 		col.size = size;
 		col.center = center;
 		col.isTrigger = trigger;
-		return col;
 	}
 
-	static Renderer renderer(GameObject go, string[] names) {
+	static void renderer(GameObject go, string[] names) {
 		var mats = new Material[names.Length];
 		for (int i = 0; i < names.Length; i++) mats[i] = new Material { name = names[i] };
-		var ren = go.AddComponent<MeshRenderer>();
-		ren.sharedMaterials = mats;
-		return ren;
+		go.AddComponent<MeshRenderer>().sharedMaterials = mats;
 	}
 
 	/// <summary>

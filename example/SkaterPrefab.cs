@@ -5,15 +5,13 @@ using UnityEngine;
 /// Built once per Engine.Reset and registered under its name ("Skater") for Instantiate,
 /// Resources and the network stand-in.
 /// </summary>
-public static class SkaterPrefab
-{
+public static class SkaterPrefab {
 	// Seconds of every placeholder clip.
 	const float clipLength = 1f;
 
 	static GameObject built;
 
-	public static GameObject Build()
-	{
+	public static GameObject Build() {
 		// Engine.Reset destroys the prefabs, and a destroyed object compares equal to null.
 		if (built != null) {
 			return built;
@@ -33,8 +31,7 @@ public static class SkaterPrefab
 		return root;
 	}
 
-	static GameObject make()
-	{
+	static GameObject make() {
 		// The skater's colliders are on layer 2 ("Ignore Raycast"): its own downward rays and the
 		// bots' searches must not hit them.
 		int ignoreRaycast = LayerMask.NameToLayer("Ignore Raycast");
@@ -108,8 +105,7 @@ public static class SkaterPrefab
 
 	// The model: Animator with a clip per SkaterState state (named after the state), the state
 	// machine, the event receiver, and a renderer per wear part.
-	static void model(GameObject root)
-	{
+	static void model(GameObject root) {
 		GameObject model = child(root, "model", Vector3.zero, Quaternion.identity);
 		Animator animator = model.AddComponent<Animator>();
 		foreach (SkaterState.State s in System.Enum.GetValues(typeof(SkaterState.State))) {
@@ -130,8 +126,7 @@ public static class SkaterPrefab
 		}
 	}
 
-	static GameObject child(GameObject parent, string name, Vector3 pos, Quaternion rot)
-	{
+	static GameObject child(GameObject parent, string name, Vector3 pos, Quaternion rot) {
 		var go = new GameObject(name);
 		go.transform.SetParent(parent.transform, false);
 		go.transform.localPosition = pos;
@@ -139,8 +134,7 @@ public static class SkaterPrefab
 		return go;
 	}
 
-	static void trigger(GameObject go, float radius)
-	{
+	static void trigger(GameObject go, float radius) {
 		go.layer = LayerMask.NameToLayer("Ignore Raycast");
 		SphereCollider sphere = go.AddComponent<SphereCollider>();
 		sphere.isTrigger = true;

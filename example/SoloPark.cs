@@ -50,9 +50,7 @@ public static class Make {
 		FieldInfo f = FieldOf(owner, field);
 		GameObject g = Child(parent, field, active);
 		Type t = f.FieldType;
-		object v = g;
-		if (t == typeof(Transform) || t == typeof(RectTransform)) v = g.GetComponent(t);
-		else if (t != typeof(GameObject)) v = g.GetComponent(t) ?? g.AddComponent(t);
+		object v = t == typeof(GameObject) ? g : g.GetComponent(t) ?? g.AddComponent(t);
 		if (v is Button) g.AddComponent<Image>();
 		f.SetValue(owner, v);
 		return g;
@@ -260,13 +258,8 @@ public static class SoloPark {
 		// the popup's own skater model: a copy of the skater's model (no Skater, so it only shows)
 		GameObject model = Make.Child(g, "PopSkater");
 		Make.Set(p, "skaterEdit", model.AddComponent<SkaterEdit>());
-		GameObject prefab = SkaterPrefab.Build();
-		Animator anim = prefab == null ? null : prefab.GetComponentInChildren<Animator>(true);
-		if (anim != null) {
-			Transform t = anim.transform;
-			while (t.parent != prefab.transform) t = t.parent;
-			UnityEngine.Object.Instantiate(t.gameObject, model.transform).name = t.name;
-		}
+		GameObject m = SkaterPrefab.Build().GetComponentInChildren<Animator>(true).gameObject;
+		UnityEngine.Object.Instantiate(m, model.transform).name = m.name;
 	}
 
 	static void Dialog(Transform cv) {
