@@ -455,20 +455,19 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
+		internal const float fixedDeltaTime = 0.02f;
 		internal static double now, fixedNow;
 		internal static float delta;
+		internal static int frameCount;
 		internal static bool inFixed;
 		public static float time { get { return (float)(inFixed ? fixedNow : now); } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1;
 		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get; internal set; }
 		internal static void Reset() {
 			now = fixedNow = 0;
 			delta = realtimeSinceStartup = 0;
 			frameCount = 0;
-			fixedDeltaTime = 0.02f;
 			timeScale = 1;
 			inFixed = false;
 		}

@@ -225,10 +225,8 @@ namespace UnityEngine {
 	}
 
 	public struct Ray {
-		Vector3 dir;
-		public Vector3 origin;
-		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; dir = direction.normalized; }
-		public Vector3 direction { get { return dir; } set { dir = value.normalized; } }
+		public Vector3 origin, direction;
+		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 	}
 
 	// Seeded anew by Engine.Reset, so a run is the same each time.
