@@ -143,7 +143,7 @@ namespace UnityEngine {
 
 		public static void SendMessageToAll(string method, params object[] args) {
 			foreach (MonoBehaviour mb in Live<MonoBehaviour>()) {
-				if (mb.go.activeInHierarchy && FindMethod(mb.GetType(), method, args) != null) Call(mb, method, args);
+				if (mb.go.activeInHierarchy) Call(mb, method, args);
 			}
 		}
 
@@ -167,7 +167,7 @@ namespace UnityEngine {
 		}
 
 		// The overload that takes these arguments, else one without parameters.
-		internal static MethodInfo FindMethod(Type t, string name, object[] args) {
+		static MethodInfo FindMethod(Type t, string name, object[] args) {
 			MethodInfo none = null;
 			foreach (MethodInfo m in Methods(t, name)) {
 				ParameterInfo[] ps = m.GetParameters();
@@ -182,18 +182,15 @@ namespace UnityEngine {
 			return none;
 		}
 
-		// Calls a method by name (with args when it takes them); an exception is logged; a method
-		// that returns IEnumerator runs as a coroutine, as Start or a message may in the engine.
-		internal static object Call(MonoBehaviour mb, string name, params object[] args) {
+		// Calls a method by name (with args when it takes them), if there is one; an exception is
+		// logged.
+		internal static void Call(MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args);
-			if (m == null) return null;
+			if (m == null) return;
 			try {
-				object r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
-				if (r is IEnumerator && mb.go.activeInHierarchy) StartCoroutine(mb, (IEnumerator)r);
-				return r;
+				m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
 			} catch (Exception e) {
 				Debug.LogException(e);
-				return null;
 			}
 		}
 

@@ -271,7 +271,7 @@ namespace UnityEngine {
 				Collider self = pair[i], other = pair[1 - i];
 				if (self.destroyed || other.destroyed) return;
 				foreach (MonoBehaviour mb in self.gameObject.GetComponents<MonoBehaviour>()) {
-					if (!mb.destroyed && Engine.FindMethod(mb.GetType(), message, new object[] { other }) != null) Engine.Call(mb, message, other);
+					if (!mb.destroyed) Engine.Call(mb, message, other);
 				}
 			}
 		}
