@@ -7,22 +7,17 @@
 //   Engine.BeginPrefab() / Engine.EndPrefab()             every GameObject made between the two is a
 //       prefab template: no Awake/Update, not found by Find, tags or physics, kept across loads
 //   Engine.RegisterPrefab(string path, GameObject prefab)  a root made between Begin/EndPrefab,
-//       for Resources.Load<GameObject>(path) and FindPrefab; Instantiate makes live copies
-//   GameObject Engine.FindPrefab(string name)             by registered path or by prefab name
-//   float Engine.FrameTime (1/30 s); Engine.Step(float dt) one frame; Engine.Step() one FrameTime;
-//   Engine.Run(float seconds) frames of FrameTime until that much time passed
+//       for Resources.Load<GameObject>(path); Instantiate makes live copies
+//   float Engine.FrameTime (1/30 s); Engine.Step(float dt) one frame; Engine.Step() one FrameTime
 //   Engine.Reset()                                        drops every object, prefab, scene and
 //       timer, and resets time, input, screen, PlayerPrefs in memory and the game's log callbacks
 //   Engine.SendMessageToAll(string method, params object[] args)  every active MonoBehaviour
 //   Action<string, string, LogType> Engine.Log            sees every log and exception, even with
 //       logging switched off (not cleared by Reset)
 //   string Engine.DataPath                                persistentDataPath and PlayerPrefs folder
-//   string Engine.ResourcesPath                           folder of text resources (TextAsset)
 //   bool Engine.QuitRequested                             set by Application.Quit
 // Elsewhere for the host: Input.SetKey/SetMouse/SetTouches (Misc.cs), Screen.width/height,
-// CrossPlatformInputManager.SetAxis, EventSystem.pointerOverGameObject, Animator.AddClip
-// (Animation.cs), Physics.gravity and Physics.queriesHitTriggers (the project's physics settings),
-// Debug.LogException for an exception the host catches.
+// CrossPlatformInputManager.SetAxis, Animator.AddClip (Animation.cs).
 //
 // A frame: Start for behaviours that have not started, FixedUpdate and a physics step for every
 // 0.02 s of accumulated time, Update, coroutines, Invoke timers, animators (and their events),
@@ -48,7 +43,6 @@ namespace UnityEngine {
 	public static class Engine {
 		public static float FrameTime = 1f / 30f;
 		public static Action<string, string, LogType> Log;
-		public static string ResourcesPath;
 		public static bool QuitRequested;
 		static string dataPath = Path.Combine(Path.GetTempPath(), "engine-data");
 		public static string DataPath { get { return dataPath; } set { dataPath = value; PlayerPrefs.Unload(); } }
@@ -83,16 +77,6 @@ namespace UnityEngine {
 			Subtree(prefab, tree);
 			prefabDepth++;
 			try { FillBlanks(tree); } finally { prefabDepth--; }
-		}
-		public static GameObject FindPrefab(string name) {
-			GameObject p;
-			if (prefabs.TryGetValue(name, out p)) return p;
-			foreach (GameObject g in prefabs.Values) if (g.name == name) return g;
-			return null;
-		}
-
-		public static void Run(float seconds) {
-			for (double t = 0; t + 1e-6 < seconds; t += FrameTime) Step(FrameTime);
 		}
 		public static void Step() { Step(FrameTime); }
 		public static void Step(float dt) {
@@ -149,7 +133,7 @@ namespace UnityEngine {
 			Debug.unityLogger.logEnabled = true;
 			Physics.Reset();
 			Resources.cache.Clear();
-			Random.InitState(0);
+			Random.rng = new System.Random(0);
 		}
 		static void Kill(GameObject g) {
 			g.destroyed = true;
@@ -159,7 +143,7 @@ namespace UnityEngine {
 
 		public static void SendMessageToAll(string method, params object[] args) {
 			foreach (MonoBehaviour mb in Live<MonoBehaviour>()) {
-				if (mb.go.activeInHierarchy && FindMethod(mb.GetType(), method, args) != null) Call(mb, method, args);
+				if (mb.go.activeInHierarchy) Call(mb, method, args);
 			}
 		}
 
@@ -167,7 +151,7 @@ namespace UnityEngine {
 
 		static Dictionary<(Type, string), List<MethodInfo>> methodCache = new Dictionary<(Type, string), List<MethodInfo>>();
 
-		internal static List<MethodInfo> Methods(Type t, string name) {
+		static List<MethodInfo> Methods(Type t, string name) {
 			var key = (t, name);
 			List<MethodInfo> all;
 			if (!methodCache.TryGetValue(key, out all)) {
@@ -183,7 +167,7 @@ namespace UnityEngine {
 		}
 
 		// The overload that takes these arguments, else one without parameters.
-		internal static MethodInfo FindMethod(Type t, string name, object[] args) {
+		static MethodInfo FindMethod(Type t, string name, object[] args) {
 			MethodInfo none = null;
 			foreach (MethodInfo m in Methods(t, name)) {
 				ParameterInfo[] ps = m.GetParameters();
@@ -198,22 +182,17 @@ namespace UnityEngine {
 			return none;
 		}
 
-		// Calls a method by name (with args when it takes them); an exception is logged; a method
-		// that returns IEnumerator runs as a coroutine, as Start or a message may in the engine.
-		internal static object Call(MonoBehaviour mb, string name, params object[] args) {
+		// Calls a method by name (with args when it takes them), if there is one; an exception is
+		// logged.
+		internal static void Call(MonoBehaviour mb, string name, params object[] args) {
 			MethodInfo m = FindMethod(mb.GetType(), name, args);
-			if (m == null) return null;
+			if (m == null) return;
 			try {
-				object r = m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
-				if (r is IEnumerator && mb.go.activeInHierarchy) StartCoroutine(mb, (IEnumerator)r);
-				return r;
+				m.Invoke(mb, BindingFlags.DoNotWrapExceptions, null, m.GetParameters().Length == 0 ? null : args, null);
 			} catch (Exception e) {
-				LogException(e);
-				return null;
+				Debug.LogException(e);
 			}
 		}
-
-		internal static void LogException(Exception e) { Debug.LogException(e); }
 
 		// ---- lifecycle ----
 
@@ -298,7 +277,7 @@ namespace UnityEngine {
 				if (!c.routine.MoveNext()) { c.done = true; return; }
 			} catch (Exception e) {
 				c.done = true;
-				LogException(e);
+				Debug.LogException(e);
 				return;
 			}
 			object w = c.routine.Current;
@@ -396,7 +375,7 @@ namespace UnityEngine {
 			try {
 				scenes[name]();
 			} catch (Exception e) {
-				LogException(e);
+				Debug.LogException(e);
 			} finally {
 				building = false;
 			}
@@ -473,20 +452,19 @@ namespace UnityEngine {
 	}
 
 	public static class Time {
+		internal const float fixedDeltaTime = 0.02f;
 		internal static double now, fixedNow;
 		internal static float delta;
+		internal static int frameCount;
 		internal static bool inFixed;
 		public static float time { get { return (float)(inFixed ? fixedNow : now); } }
 		public static float deltaTime { get { return inFixed ? fixedDeltaTime : delta; } }
-		public static float fixedDeltaTime = 0.02f;
 		public static float timeScale = 1;
 		public static float realtimeSinceStartup { get; internal set; }
-		public static int frameCount { get; internal set; }
 		internal static void Reset() {
 			now = fixedNow = 0;
 			delta = realtimeSinceStartup = 0;
 			frameCount = 0;
-			fixedDeltaTime = 0.02f;
 			timeScale = 1;
 			inFixed = false;
 		}
@@ -522,7 +500,7 @@ namespace UnityEngine {
 		}
 	}
 
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
+	public enum RuntimePlatform { OSXPlayer = 1, IPhonePlayer = 8, LinuxPlayer = 13 }
 
 	public static class Application {
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -534,41 +512,22 @@ namespace UnityEngine {
 		public static void Quit() { Engine.QuitRequested = true; }
 	}
 
-	public class TextAsset : Object {
-		public string text { get; internal set; }
-		public byte[] bytes { get; internal set; }
-	}
-
-	// Prefabs the host registered, text files below Engine.ResourcesPath, else a blank asset.
+	// Prefabs the host registered under their path; any other asset is a blank one named after the
+	// path, the same object each time.
 	public static class Resources {
 		internal static Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
-		static Object Load(string path, Type type) {
+		public static T Load<T>(string path) where T : Object {
 			GameObject p;
-			if (Engine.prefabs.TryGetValue(path, out p)) {
-				if (type.IsAssignableFrom(typeof(GameObject))) return p;
-				if (typeof(Component).IsAssignableFrom(type)) return p.GetComponent(type);
-			}
-			string key = type.FullName + ":" + path;
+			if (typeof(T) == typeof(GameObject)) return Engine.prefabs.TryGetValue(path, out p) ? (T)(Object)p : null;
+			string key = typeof(T).FullName + ":" + path;
 			Object o;
-			if (cache.TryGetValue(key, out o)) return o;
-			if (type == typeof(TextAsset)) {
-				if (Engine.ResourcesPath == null) return null;
-				foreach (string ext in new[] { ".txt", ".json", ".bytes", "" }) {
-					string f = Path.Combine(Engine.ResourcesPath, path + ext);
-					if (!File.Exists(f)) continue;
-					o = new TextAsset { name = Path.GetFileName(path), text = File.ReadAllText(f), bytes = File.ReadAllBytes(f) };
-					break;
-				}
-			} else if (type == typeof(Object) || type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type) || type.IsAbstract) {
-				return null;
-			} else {
-				o = (Object)Activator.CreateInstance(type == typeof(Texture) ? typeof(Texture2D) : type, true);
+			if (!cache.TryGetValue(key, out o)) {
+				o = (Object)Activator.CreateInstance(typeof(T) == typeof(Texture) ? typeof(Texture2D) : typeof(T), true);
 				o.name = Path.GetFileName(path);
+				cache[key] = o;
 			}
-			if (o != null) cache[key] = o;
-			return o;
+			return (T)o;
 		}
 		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
