@@ -164,7 +164,8 @@ public static class ParkParts {
 			int idp = (i >= 45 && i <= 55) ? 500 + i - 45 : (i == 58 ? 511 : i);
 			thms[i] = Make.Button(addBoard, "thm" + idp.ToString("000"));
 			thms[i].GetComponent<Image>().sprite = new Sprite { name = thms[i].name };
-			thms[i].gameObject.AddComponent<UIParkJibAddThm>();
+			UIParkJibAddThm thm = thms[i].gameObject.AddComponent<UIParkJibAddThm>();
+			Make.Slot(thm, Make.Slot(thm, thms[i].transform, "goCoin").transform, "txCoinNum");
 		}
 		Make.Set(ui, "btnsThmObject", thms);
 

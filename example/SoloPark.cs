@@ -200,7 +200,9 @@ public static class SoloPark {
 		Transform pop = Make.Slot(p, add, "addPop", false).transform;
 		Make.Slots(p, pop, "imgAddPopThm", "goAddPopCoinThm", "txAddPopCoinNum", "btnAddPopYes", "btnAddPopNo");
 		Make.Slots(p, Make.Slot(p, r, "TextureBoard", false).transform, "texBankBoard", "texRailBoard", "texCtnBoard");
-		Make.Slots(p, Make.Slot(p, r, "UndoRedoBoard", false).transform, "btnUndo", "btnRedo");
+		Transform undoRedo = Make.Slot(p, r, "UndoRedoBoard", false).transform;
+		Make.Slot(p, undoRedo, "btnUndo", false);
+		Make.Slot(p, undoRedo, "btnRedo", false);
 		Make.Slots(p, Make.Slot(p, r, "captureBoard", false).transform, "btnCapture", "btnCaptureCancel");
 		ParkParts.FillEditParkUI(p);
 	}

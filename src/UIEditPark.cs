@@ -163,7 +163,7 @@ public class UIEditPark : MonoBehaviour
     private void Update()
     {
         // The Z key acts as a remove shortcut.
-        if (Input.GetKeyDown(KeyCode.Z))
+        if (Input.GetKeyDown(KeyCode.Z) && parkEditor.SelectTransform != null)
         {
             toRemove();
             return;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -114,6 +115,12 @@ public class BattleTests : IDisposable {
 		host.Do("click btnMenu");
 		Assert.Equal((ex + bm.AddEx).ToString(), Make.Get<Text>(One<UIMainMenu>(), "txEx").text);
 		Assert.Empty(host.Faults);
+		// only the reloaded park's handler reports a script error
+		List<string> reports = Make.Get<List<string>>(host.Server, "errors");
+		int sent = reports.Count;
+		Debug.LogException(new InvalidOperationException("after the battle"));
+		host.Do("wait 0.5");
+		Assert.Equal(sent + 1, reports.Count);
 
 		// the server kept the result: the next start logs in with it
 		host = Host.Start(dir, host.Server);

@@ -5,6 +5,7 @@ using System.IO;
 using System.Net.Http;
 using System.Threading.Tasks;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 // Issue 6: the park editor, as a user works it through the example's host (taps and drags on the
@@ -217,6 +218,10 @@ public class ParkTests : IDisposable {
 	[Fact]
 	public void UndoAndRedoOfAnAddAndOfAMoveAndANewChangeDropsTheRedo() {
 		Design();
+		// with nothing to undo, the back key leaves the editor
+		host.Do("key Escape");
+		Assert.False(Editor.OnDesign);
+		host.Do("click btnEditPark");
 		Add(30);
 		Transform added = Editor.SelectTransform;
 		JibStockInfo s = DB.instance.dbJib.GetStockInfo(30);
@@ -224,6 +229,12 @@ public class ParkTests : IDisposable {
 		Assert.False(added.gameObject.activeSelf);
 		Assert.Equal(-100f, added.position.y);
 		Assert.Equal(1, s.Remain);
+		// the thumbnail shows its stock again, its price hidden
+		UIParkJibAddThm thm = Make.Get<Button[]>(UnityEngine.Object.FindObjectsOfType<UIEditPark>()[0], "btnsThmObject")[30].GetComponent<UIParkJibAddThm>();
+		host.Do("click btnAdd");
+		Assert.True(Make.Get<Text>(thm, "txHaveNum").gameObject.activeInHierarchy);
+		Assert.False(Make.Get<Text>(thm, "txCoinNum").gameObject.activeInHierarchy);
+		host.Do("click btnAdd");
 		host.Do("click btnRedo");
 		Assert.True(added.gameObject.activeSelf);
 		Assert.Equal(0, s.Remain);

@@ -187,6 +187,12 @@ public class SkaterTests : IDisposable {
 		h.Do("click btnSkateBack");
 		Assert.Equal(SkaterState.State.COFFINRETURN, sk.skst.state);
 		Assert.True(waitFor(h, 1.5f, () => sk.skst.state == SkaterState.State.IDLE));
+		// Z held is the coffin as well; the park editor's Z shortcut leaves it alone
+		h.Do("keydown Z");
+		h.Do("wait 0.1");
+		Assert.Equal(SkaterState.State.COFFIN, sk.skst.state);
+		h.Do("keyup Z");
+		Assert.True(waitFor(h, 1.5f, () => sk.skst.state == SkaterState.State.IDLE));
 		Assert.Empty(h.Faults);
 	}
 

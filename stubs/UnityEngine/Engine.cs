@@ -133,7 +133,7 @@ namespace UnityEngine {
 			Debug.unityLogger.logEnabled = true;
 			Physics.Reset();
 			Resources.cache.Clear();
-			Random.rng = new System.Random(0);
+			Random.rng = new System.Random();
 		}
 		static void Kill(GameObject g) {
 			g.destroyed = true;
@@ -507,7 +507,7 @@ namespace UnityEngine {
 		internal static LogCallback callbacks;
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static string persistentDataPath { get { Directory.CreateDirectory(Engine.DataPath); return Engine.DataPath; } }
-		public static void RegisterLogCallback(LogCallback handler) { callbacks += handler; }
+		public static void RegisterLogCallback(LogCallback handler) { callbacks = handler; }
 		public static void OpenURL(string url) { }
 		public static void Quit() { Engine.QuitRequested = true; }
 	}
