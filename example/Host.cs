@@ -23,6 +23,8 @@ public class Host {
 	public string ServerUrl { get { return Server.Url; } }
 	// persistentDataPath and the PlayerPrefs folder of this start.
 	public string DataPath;
+	// Each player's data folder in this run (player 1: the first start's), kept until the end.
+	Dictionary<int, string> players;
 	// What the start printed (the dialogs while logging in).
 	public string StartOutput;
 	// Exceptions and errors the game logged (each also written to stderr): faults to fix.
@@ -48,9 +50,10 @@ public class Host {
 		if (Current != null) {
 			// what this start takes over from the last one is stopped when this one stops
 			if (Current.Server == server) { h.ownServer = Current.ownServer; Current.ownServer = false; }
-			if (Current.DataPath == dataPath) { h.ownData = Current.ownData; Current.ownData = false; }
+			if (Current.players.ContainsValue(dataPath)) { h.ownData = Current.ownData; Current.ownData = false; h.players = Current.players; }
 			Current.Stop();
 		}
+		Engine.FrameTime = 1f / 30f;
 		Current = h;
 		Engine.Reset();
 		Engine.Log = h.OnLog;
@@ -58,6 +61,7 @@ public class Host {
 		foreach (FieldInfo f in typeof(DB).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType == typeof(DB)) f.SetValue(null, null);
 		foreach (FieldInfo f in typeof(Purchaser).GetFields(BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType.IsInterface) f.SetValue(null, null);
 		h.DataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "park-example", Guid.NewGuid().ToString("N"));
+		h.players = h.players ?? new Dictionary<int, string> { { 1, h.DataPath } };
 		Directory.CreateDirectory(h.DataPath);
 		Engine.DataPath = h.DataPath;
 		h.Server = server ?? GameServer.Start();
@@ -75,11 +79,11 @@ public class Host {
 		return h;
 	}
 
-	// Stops the server stand-in this start made and drops the data folder it made, unless a next
-	// start took them over.
+	// Stops the server stand-in this start made and drops the players' data folders it made, unless
+	// a next start took them over.
 	public void Stop() {
 		if (ownServer) Server.Stop();
-		if (ownData && Directory.Exists(DataPath)) Directory.Delete(DataPath, true);
+		if (ownData) foreach (string d in players.Values) if (Directory.Exists(d)) Directory.Delete(d, true);
 		ownServer = ownData = false;
 	}
 
@@ -127,6 +131,8 @@ public class Host {
 			case "show": Show(); return Take();
 			case "quit": quit = true; return Take();
 			case "restart": return Start(DataPath, Server).StartOutput;
+			case "player": return Player(int.Parse(w[1])).StartOutput;
+			case "fps": Engine.FrameTime = 1f / Num(w[1]); break;
 			case "server" when rest == "stop": Server.Stop(); break;
 			default: Print("unknown command: " + w[0]); return Take();
 			}
@@ -142,6 +148,14 @@ public class Host {
 	}
 
 	// ---- commands ----
+
+	// Starts as player n on the same server stand-in, as another device would: a new player gets a
+	// new data folder beside player 1's.
+	Host Player(int n) {
+		string path;
+		if (!players.TryGetValue(n, out path)) players[n] = path = Path.Combine(Path.GetDirectoryName(players[1]), Guid.NewGuid().ToString("N"));
+		return Start(path, Server);
+	}
 
 	void Click(string name) {
 		Button b = Find<Button>(name);
@@ -179,12 +193,19 @@ public class Host {
 		foreach (Text t in Shown<Text>()) {
 			if (!string.IsNullOrEmpty(t.text)) Print("  " + t.name + ": " + Flat(t.text));
 		}
+		foreach (Light l in Shown<Light>()) Print("light: shadows " + l.shadows);
 		ProgressManager pm = Find<ProgressManager>(null);
 		Skater s = pm == null ? null : pm.skater;
 		if (s == null) { Print("skater: none"); return; }
+		Rider("skater", s);
+		foreach (Skater b in DB.instance.Skaters) if (b != null && b.IsAi) Rider("bot", b);
+	}
+
+	// A line for a skater: its state, position and score.
+	void Rider(string label, Skater s) {
 		Vector3 p = s.transform.position;
-		Print(string.Format(CultureInfo.InvariantCulture, "skater: {0} at ({1:0.00}, {2:0.00}, {3:0.00}) score {4}",
-			s.skst == null ? "-" : s.skst.state.ToString(), Round(p.x), Round(p.y), Round(p.z), s.score == null ? 0 : Mathf.RoundToInt(s.score.CurrentScore)));
+		Print(string.Format(CultureInfo.InvariantCulture, "{0}: {1} at ({2:0.00}, {3:0.00}, {4:0.00}) score {5}",
+			label, s.skst == null ? "-" : s.skst.state.ToString(), Round(p.x), Round(p.y), Round(p.z), s.score == null ? 0 : Mathf.RoundToInt(s.score.CurrentScore)));
 	}
 
 	// ---- frames ----

@@ -25,6 +25,12 @@ public class ConnectTests : IDisposable {
 		return host;
 	}
 
+	// The example's "player N": the same server, that player's own data folder.
+	Host Player (int n) {
+		host.Do ("player " + n);
+		return host = Host.Current;
+	}
+
 	static UIController Ui { get { return UnityEngine.Object.FindObjectsOfType<UIController> () [0]; } }
 	static string Tx (Component c, string field) { return Make.Get<Text> (c, field).text; }
 
@@ -95,7 +101,7 @@ public class ConnectTests : IDisposable {
 		foreach (string c in new[] { "key Escape", "click btnEditPark", "click btnRelease", "click btnOk", "click btnCapture", "wait 2", "click btnOk", "click btnEnd" }) host.Do (c);
 		Assert.False (DB.instance.IsParkClose ());
 
-		Start ("visitor");
+		Player (2);
 		string visitor = DB.instance.UserID;
 		DB.instance.StrWear = "1,2,1,1,2,0,0,2,2,1,0,0,4,0,0,0,1";
 		DB.instance.connect.SaveEditSkater ();
@@ -125,7 +131,7 @@ public class ConnectTests : IDisposable {
 		Assert.Equal (0, DB.instance.ParkID);
 		Assert.Empty (host.Faults);
 
-		string shown = Start ("owner").Do ("click btnMenu") + host.Do ("show");
+		string shown = Player (1).Do ("click btnMenu") + host.Do ("show");
 		Assert.Contains ("1 skater came to my park. / Got 6 EX.", shown);
 		Assert.Equal (ex + 6, DB.instance.CurrentEx);
 		shown = host.Do ("click btnVisitor") + host.Do ("show");

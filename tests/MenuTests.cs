@@ -267,10 +267,14 @@ public class MenuTests {
 		} finally {
 			h.Stop();
 		}
-		Host.Start();
-		Light slow = GameObject.Find("Directional Light").GetComponent<Light>();
-		for (int i = 0; i < 100; i++) Engine.Step(0.2f);
-		Assert.Equal(LightShadows.None, slow.shadows);
-		Host.Current.Stop();
+		h = Host.Start();
+		try {
+			h.Do("fps 5");
+			Assert.DoesNotContain("light: shadows None", h.Do("show"));
+			h.Do("wait 15");
+			Assert.Contains("light: shadows None", h.Do("show"));
+		} finally {
+			h.Stop();
+		}
 	}
 }
