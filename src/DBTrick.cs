@@ -210,10 +210,10 @@ public class DBTrick {
 	}
 
 	// Gacha of len tricks (1 or 11) for cost X: draws among the non-grind tricks with ID < 123,
-	// each 5-star 0.33%, 4-star 0.55%, others 0.85% (weights: the table's rates sum to 99.85%, and a draw divides by the total);
-	// fills GachaResults; adds each to Tricks (new: 1, owned: one more step); pays with
-	// DB.PayX(cost, true, ...), which saves them, and then calls onSuccess or onFailed (nothing
-	// kept on failure: each drawn trick one step back).
+	// each 5-star 0.33%, 4-star 0.55%, others 0.85% (weights: the table's rates sum to 99.85%,
+	// and a draw divides by the total); fills GachaResults; adds each to Tricks (new: 1, owned:
+	// one more step); pays with DB.PayX(cost, true, ...), which saves them, and then calls
+	// onSuccess or onFailed (nothing kept on failure: each drawn trick one step back).
 	public void GetGachaResult (int len, int cost, Action onSuccess, Action onFailed) {
 		float total = 0;
 		for (int i = 0; i < GachaEnd; i++) {

@@ -229,10 +229,9 @@ namespace UnityEngine {
 		public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
 	}
 
-	// Seeded anew by Engine.Reset, so each run draws its own sequence; InitState fixes it.
+	// Seeded anew by Engine.Reset, so each run draws its own sequence.
 	public static class Random {
 		internal static System.Random rng = new System.Random();
-		public static void InitState(int seed) { rng = new System.Random(seed); }
 		public static float value { get { return (float)(rng.Next(0, 16777217) / 16777216.0); } }
 		public static int Range(int min, int max) { return max > min ? rng.Next(min, max) : min; }
 		public static float Range(float min, float max) { return min + (max - min) * value; }
