@@ -345,7 +345,7 @@ public class CameraController : MonoBehaviour {
             if (velocity.magnitude < 2)
             {
                 //ぬけニー以外
-                if (skater.Tra.rotation.eulerAngles.x < -50)
+                if (skater.Tra.rotation.eulerAngles.x > 180 && skater.Tra.rotation.eulerAngles.x < 310)
                 {
                     velocityAngle = Mathf.Atan2(skater.Rigi.velocity.x, skater.Rigi.velocity.z) * Mathf.Rad2Deg;
                 }

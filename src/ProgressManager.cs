@@ -175,7 +175,8 @@ public class ProgressManager : MonoBehaviour{
 		RoomInfo[] rooms = PhotonNetwork.GetRoomList ();
 
 		// With no rooms at all, room 0 is created. If rooms exist but none is open, the name comes
-		// from the room count: three closed rooms give "BattleRoom_3".
+		// from the room count, or the next number that no listed room holds: three closed rooms
+		// give "BattleRoom_3", or "BattleRoom_4" when one of them is "BattleRoom_3".
 		if (rooms.Length == 0) {
 			Debug.Log ("ルームが一つもありません");
 			MakeNewRoom (0);
@@ -198,7 +199,11 @@ public class ProgressManager : MonoBehaviour{
 				PhotonNetwork.JoinRoom(roomName);
 
 			} else {
-				MakeNewRoom (rooms.Length);
+				int roomNumber = rooms.Length;
+				while (System.Array.Exists (rooms, r => r.name == "BattleRoom_" + roomNumber)) {
+					roomNumber++;
+				}
+				MakeNewRoom (roomNumber);
 			}
 
 		}

@@ -622,7 +622,7 @@ public class Skater : MonoBehaviour {
 				TimeOllieBtn = 1f;
 			else if (TimeOllieBtn < 0.7f)
 				TimeOllieBtn = 0.7f;
-			if (skst.state == SkaterState.State.COFFIN)
+			if (skst.state == SkaterState.State.COFFINJUMP)
 				TimeOllieBtn = 0.7f;
 			Rigi.AddForce ((Vector3.up * 9000 + Vector3.up * 900 * (coe)) * TimeOllieBtn);
 		}
@@ -780,12 +780,12 @@ public class Skater : MonoBehaviour {
 			//パーク端の壁
 			if (cameraController.mode == CameraController.ModeCamera.GACHA) {
 				// In gacha camera mode the park wraps: crossing ±400 on X or Z mirrors the
-				// position to the opposite side.
+				// position to the opposite side, kept on its ±400 line so it is not mirrored back.
 				if (Tra.position.x > 400 || Tra.position.x < -400) {
-					Tra.position = new Vector3 (Tra.position.x * -1, Tra.position.y, Tra.position.z);
+					Tra.position = new Vector3 (Mathf.Clamp (Tra.position.x * -1, -400, 400), Tra.position.y, Tra.position.z);
 				}
 				if (Tra.position.z > 400 || Tra.position.z < -400) {
-					Tra.position = new Vector3 (Tra.position.x, Tra.position.y, Tra.position.z * -1);
+					Tra.position = new Vector3 (Tra.position.x, Tra.position.y, Mathf.Clamp (Tra.position.z * -1, -400, 400));
 				}
 			}
 		}

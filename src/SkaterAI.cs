@@ -776,14 +776,14 @@ public class SkaterAI : MonoBehaviour
 			{
 				isHitSearch = false;
 			}
-			if (isHitSearch && hitSearch.transform == targetJib.parent)
+			if (isHitSearch && targetJib != null && hitSearch.transform == targetJib.parent)
 			{
 				isHitSearch = false;
 			}
 
 			if (isHitSearch && hitSearch.transform != targetJib)
 			{
-				if (hitSearch.transform.tag == "Jib" || hitSearch.transform.tag == "JibChild" || hitSearch.transform.parent.tag == "Jib" || hitSearch.transform.parent.tag == "JibChild")
+				if (hitSearch.transform.tag == "Jib" || hitSearch.transform.tag == "JibChild" || hitSearch.transform.parent != null && (hitSearch.transform.parent.tag == "Jib" || hitSearch.transform.parent.tag == "JibChild"))
 				{
 					preType = targetType;
 

@@ -360,6 +360,11 @@ public class UIController : MonoBehaviour
 		if (this.dialog.IsDialogActive())
 		{
 			this.dialog.RemoveDialogWithoutLoad();
+			// A closed dialog takes the whole press; only a loading one lets it go on.
+			if (!this.dialog.IsLoading())
+			{
+				return;
+			}
 		}
 		// Back does nothing in battle except close a dialog; leaving goes through the battle
 		// screen's own button.

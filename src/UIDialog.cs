@@ -310,6 +310,7 @@ public class UIDialog : MonoBehaviour
                 {
                     txQuestion.text = "No response.";
                 }
+                btnOk.gameObject.SetActive(true);
             }
         }
     }

@@ -217,7 +217,7 @@ public class UIEditPark : MonoBehaviour
         // Back presses are handled in priority order: undo (whenever its button is visible), then
         // capture, the add board, the texture board, the selection, and finally leaving the
         // editor.
-        if(btnUndo.gameObject.activeSelf)
+        if(btnUndo.gameObject.activeInHierarchy)
         {
             toUndo();
         }

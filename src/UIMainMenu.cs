@@ -162,7 +162,7 @@ public class UIMainMenu : MonoBehaviour
                         DB.instance.connect.GetParkJson(strFile, () => {
                             // Stamina is deducted only after the park JSON has loaded, so a failed
                             // download costs nothing.
-                            DB.instance.FluctStamina(-29);
+                            DB.instance.FluctStamina(-30);
                             // Skaters is cleared before the scene load so the battle scene starts
                             // with an empty list.
                             DB.instance.Skaters.Clear();

@@ -56,7 +56,7 @@ public class UIOtherPark : MonoBehaviour
             txTabNew.color = new Color(1,1,1,0.5f);
         }
 		// The Pick list is fetched only on the first visit; it refills only while imgThmsPick is
-		// empty, so it is never refreshed after a load.
+		// empty, so it is never refreshed after a load. A failed load empties it for the next visit.
 		if(imgThmsPick.Count == 0){
             uiController.dialog.PutDialogLoading();
             imgThmsPick = new List<Image>();
@@ -69,6 +69,7 @@ public class UIOtherPark : MonoBehaviour
                 } else {
                     uiController.dialog.PutDialogOk("Failed to data connection.");
                 }
+                imgThmsPick = new List<Image>();
             });
         }
     }

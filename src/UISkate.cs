@@ -278,7 +278,9 @@ public class UISkate : MonoBehaviour
 	{
 		txEx.text = "EX + " + num.ToString();
 		goEx.SetActive(true);
-		// After 5 s, RemoveEx hides the popup and resets the text to "EX + 0".
+		// After 5 s, RemoveEx hides the popup and resets the text to "EX + 0"; a newer EX restarts
+		// the 5 s.
+		CancelInvoke("RemoveEx");
 		Invoke("RemoveEx", 5.0f);
 	}
 	public void RemoveEx()

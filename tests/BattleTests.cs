@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -43,11 +44,11 @@ public class BattleTests : IDisposable {
 		int ex = DB.instance.CurrentEx, sta;
 		Assert.Contains("10 skaters online battle", Enter(out sta));
 
-		// the park of the day in BattlePark, 29 stamina spent, a new room of which this client is master
+		// the park of the day in BattlePark, 30 stamina spent, a new room of which this client is master
 		Assert.Equal(DB.GameMode.BATTLE, DB.instance.gameMode);
 		Assert.Equal(2, DB.instance.ParkID);
 		Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Jib"));
-		Assert.Equal(sta - 29, DB.instance.CurrentSta);
+		Assert.Equal(sta - 30, DB.instance.CurrentSta);
 		Assert.Equal("BattleRoom_0", PhotonNetwork.room.name);
 		Assert.True(PhotonNetwork.isMasterClient);
 		BattleManager bm = One<BattleManager>();
@@ -132,11 +133,16 @@ public class BattleTests : IDisposable {
 	public void LeavingBeforeTheStartAsksAndGoesBackAndUnderThirtyStaminaOnlineIsRefused() {
 		host = Host.Start();
 		host.Server.ClockOffset = At(12);
+		// another player's closed room 1 is listed (room 0 is gone): a new room takes the next free name
+		Assert.Equal(ClientState.PeerCreated, PhotonNetwork.connectionStateDetailed);
+		var rooms = (List<Room>)typeof(PhotonNetwork).GetField("rooms", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+		rooms.Add(new Room { name = "BattleRoom_1", IsOpen = false, PlayerCount = 1 });
 		for (int n = 0; n < 2; n++) {
 			int sta;
 			Enter(out sta);
-			Assert.Equal(sta - 29, DB.instance.CurrentSta);
+			Assert.Equal(sta - 30, DB.instance.CurrentSta);
 			Assert.NotNull(One<BattleManager>());
+			Assert.Equal("BattleRoom_2", PhotonNetwork.room.name);
 			// n 1: Escape asks as the button does; n 0: no keeps the player in the room
 			Assert.Contains("Would you like to leave the battle park", host.Do(n == 1 ? "key Escape" : "click btnLeave"));
 			if (n == 0) {

@@ -183,6 +183,9 @@ public class ConnectTests : IDisposable {
 		host.Do ("click btnMenu");
 		Assert.Contains ("dialog: Failed to data connection.", host.Do ("click btnGoOther"));
 		Assert.DoesNotContain (UnityEngine.Object.FindObjectsOfType<Image> (), i => i.name == "thmPark(Clone)");
+		// A failed Pick list is asked for again at the next visit.
+		foreach (string c in new[] { "click btnOk", "click btnTabPick", "click btnOk", "click btnTabNew" }) host.Do (c);
+		Assert.Contains ("dialog: Failed to data connection.", host.Do ("click btnTabPick"));
 
 		// An error status: a kept ID that the server does not know.
 		GameServer other = GameServer.Start ();

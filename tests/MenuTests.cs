@@ -116,6 +116,10 @@ public class MenuTests {
 			h.Do("click btnYes");
 			Assert.Equal(100, DB.instance.GetTotalX());
 			Assert.Equal(CameraController.ModeCamera.GACHA, Ui.cameraController.mode);
+			// past the park's edge the skater comes in at the other one and stays there
+			Ui.skater.Tra.position = new Vector3(401, Ui.skater.Tra.position.y, 0);
+			h.Do("wait 0.1");
+			Assert.InRange(Ui.skater.Tra.position.x, -400.5f, -399f);
 			int got = DB.instance.dbTrick.GachaResults[0];
 			Assert.NotEqual(0, DB.instance.dbTrick.Tricks[got]);
 			UIGacha g = Ui.uiGacha;

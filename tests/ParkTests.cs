@@ -238,6 +238,11 @@ public class ParkTests : IDisposable {
 		host.Do("click btnRedo");
 		Assert.True(added.gameObject.activeSelf);
 		Assert.Equal(0, s.Remain);
+		// with the add board open, the back key closes it and undoes nothing
+		host.Do("click btnAdd");
+		host.Do("key Escape");
+		Assert.False(Make.Get<GameObject>(UnityEngine.Object.FindObjectsOfType<UIEditPark>()[0], "AddBoard").activeSelf);
+		Assert.True(added.gameObject.activeSelf);
 		host.Do("click btnUndo");
 		Transform box = Piece("002_005");
 		Vector3 p = box.position;

@@ -267,6 +267,17 @@ public class SkaterTests : IDisposable {
 		for (int i = 0; i < 3; i++) Assert.True(Vector3.Distance(p0[i], bots[i].Tra.position) > 5, "bot " + i);
 		Assert.Contains(bots, b => b.score.Sum > 0);
 		Assert.Empty(h.Faults);
+
+		// a bot put when every piece stands too high for it (no target), riding at a wall of its own
+		foreach (GameObject j in GameObject.FindGameObjectsWithTag("Jib")) j.transform.position += Vector3.up * 10;
+		UnityEngine.Object.FindObjectsOfType<ProgressManager>()[0].PutBot();
+		Skater bot = DB.instance.Skaters.Last();
+		GameObject wall = new GameObject("wall");
+		wall.AddComponent<BoxCollider>().size = new Vector3(4, 6, 4);
+		wall.transform.position = bot.Tra.position + bot.Tra.forward * 4;
+		h.Do("wait 1");
+		Assert.Equal("NOJIB", bot.skai.targetType);
+		Assert.Empty(h.Faults);
 	}
 
 	[Fact]

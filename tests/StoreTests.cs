@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine.Purchasing;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 // Buying X: header, X 10, yes. The store stand-in answers unpaid unless the test's own call pays.
@@ -22,7 +23,11 @@ public class StoreTests {
 
 	[Fact]
 	public void PaidPurchaseAddsXSavesItAndRecordsTheReceipt () {
-		Host h = Start ();
+		Host h = Host.Start ();
+		// the park reloaded, as after a battle: the store still answers the first park's Purchaser
+		SceneManager.LoadScene ("SoloPark");
+		h.Do ("wait 1");
+		h.Do ("click btnMenu");
 		int x = DB.instance.GetTotalX ();
 		h.Do ("click btnAddX");
 		h.Do ("click btnX10");
@@ -47,6 +52,12 @@ public class StoreTests {
 		Assert.Contains ("dialog: Purchase processing has been interrupted.", h.Do ("click btnYes"));
 		Assert.Equal (x, DB.instance.GetTotalX ());
 		Assert.Equal (new List<string> { "10 " }, OnServer<List<string>> (h, "purchases"));
+		// A store that never answers (its connection gone): after 20 s the dialog says so, and OK closes it.
+		foreach (FieldInfo f in typeof (CompleteProject.Purchaser).GetFields (BindingFlags.Static | BindingFlags.NonPublic)) if (f.FieldType.IsInterface) f.SetValue (null, null);
+		h.Do ("click btnOk");
+		Assert.Contains ("dialog: No response.", h.Do ("click btnX10") + h.Do ("click btnYes") + h.Do ("wait 21"));
+		h.Do ("click btnOk");
+		Assert.False (UnityEngine.Object.FindObjectsOfType<UIDialog> () [0].IsDialogActive ());
 		Assert.Empty (h.Faults);
 		h.Stop ();
 	}

@@ -45,8 +45,13 @@ namespace CompleteProject
 
         static Action<bool> jc;
 
+        // The store keeps calling back the instance that initialized it; it hands each answer on
+        // to the Purchaser of the scene now loaded, whose handlers the dialog set.
+        static Purchaser current;
+
         void Start()
         {
+            current = this;
             // If we haven't set up the Unity Purchasing reference
             if (m_StoreController == null)
             {
@@ -227,6 +232,7 @@ namespace CompleteProject
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
         {
+            if (current != this) return current.ProcessPurchase(args);
             // A consumable product has been purchased by this user.
 
             if (String.Equals(args.purchasedProduct.definition.id, X10, StringComparison.Ordinal))
@@ -265,6 +271,7 @@ namespace CompleteProject
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
         {
+            if (current != this) { current.OnPurchaseFailed(product, failureReason); return; }
             // A product purchase attempt did not succeed. Check failureReason for more detail. Consider sharing 
             // this reason with the user to guide their troubleshooting actions.
             Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));

@@ -3,7 +3,8 @@
 // sent from the frame loop (the handler object "PhotonMono", kept across scene loads), never from
 // inside the call that caused them:
 //   ConnectUsingSettings -> next frame OnJoinedLobby -> next frame OnReceivedRoomListUpdate
-//   CreateRoom -> next frame OnCreatedRoom, OnJoinedRoom (this client is the master client)
+//   CreateRoom -> next frame OnCreatedRoom, OnJoinedRoom (this client is the master client),
+//       or OnPhotonCreateRoomFailed(object[] codeAndMsg) when a room of that name exists
 //   JoinRoom -> next frame OnJoinedRoom, or OnPhotonJoinRoomFailed(object[] codeAndMsg)
 //   LeaveRoom -> next frame OnLeftRoom -> next frame back in the lobby (as after connecting)
 //   Disconnect -> state PeerCreated at once -> next frame OnLeftRoom (if in a room),
@@ -81,13 +82,18 @@ public static class PhotonNetwork {
 		return state == ClientState.JoinedLobby ? rooms.ToArray () : new RoomInfo[0];
 	}
 
-	// Creates and joins a room (then OnCreatedRoom, OnJoinedRoom).
+	// Creates and joins a room (then OnCreatedRoom, OnJoinedRoom, or OnPhotonCreateRoomFailed).
 	public static bool CreateRoom (string roomName, RoomOptions roomOptions, TypedLobby typedLobby) {
 		if (!inLobby ("CreateRoom")) {
 			return false;
 		}
 		state = ClientState.Joining;
 		Later (() => {
+			if (rooms.Exists (x => x.name == roomName)) {
+				state = ClientState.JoinedLobby;
+				Send ("OnPhotonCreateRoomFailed", (object)new object[] { (short)32766, "A game with the specified id already exist." });
+				return;
+			}
 			Room r = new Room ();
 			r.name = string.IsNullOrEmpty (roomName) ? Guid.NewGuid ().ToString () : roomName;
 			r.MaxPlayers = roomOptions == null ? (byte)0 : roomOptions.MaxPlayers;
