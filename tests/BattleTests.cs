@@ -133,7 +133,8 @@ public class BattleTests : IDisposable {
 	public void LeavingBeforeTheStartAsksAndGoesBackAndUnderThirtyStaminaOnlineIsRefused() {
 		host = Host.Start();
 		host.Server.ClockOffset = At(12);
-		// another player's closed room 1 is listed (room 0 is gone): a new room takes the next free name
+		// another player's closed room 1 is listed (room 0 is gone): a new room takes the next free name;
+		// reading the state first clears the last start's rooms
 		Assert.Equal(ClientState.PeerCreated, PhotonNetwork.connectionStateDetailed);
 		var rooms = (List<Room>)typeof(PhotonNetwork).GetField("rooms", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 		rooms.Add(new Room { name = "BattleRoom_1", IsOpen = false, PlayerCount = 1 });

@@ -241,7 +241,7 @@ public class ParkTests : IDisposable {
 		// with the add board open, the back key closes it and undoes nothing
 		host.Do("click btnAdd");
 		host.Do("key Escape");
-		Assert.False(Make.Get<GameObject>(UnityEngine.Object.FindObjectsOfType<UIEditPark>()[0], "AddBoard").activeSelf);
+		Assert.False(thm.gameObject.activeInHierarchy);
 		Assert.True(added.gameObject.activeSelf);
 		host.Do("click btnUndo");
 		Transform box = Piece("002_005");

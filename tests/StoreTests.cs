@@ -23,7 +23,7 @@ public class StoreTests {
 
 	[Fact]
 	public void PaidPurchaseAddsXSavesItAndRecordsTheReceipt () {
-		Host h = Host.Start ();
+		Host h = Start ();
 		// the park reloaded, as after a battle: the store still answers the first park's Purchaser
 		SceneManager.LoadScene ("SoloPark");
 		h.Do ("wait 1");

@@ -232,7 +232,10 @@ namespace CompleteProject
 
         public PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs args)
         {
-            if (current != this) return current.ProcessPurchase(args);
+            if (current != this)
+            {
+                return current.ProcessPurchase(args);
+            }
             // A consumable product has been purchased by this user.
 
             if (String.Equals(args.purchasedProduct.definition.id, X10, StringComparison.Ordinal))
@@ -271,7 +274,11 @@ namespace CompleteProject
 
         public void OnPurchaseFailed(Product product, PurchaseFailureReason failureReason)
         {
-            if (current != this) { current.OnPurchaseFailed(product, failureReason); return; }
+            if (current != this)
+            {
+                current.OnPurchaseFailed(product, failureReason);
+                return;
+            }
             // A product purchase attempt did not succeed. Check failureReason for more detail. Consider sharing 
             // this reason with the user to guide their troubleshooting actions.
             Debug.Log(string.Format("OnPurchaseFailed: FAIL. Product: '{0}', PurchaseFailureReason: {1}", product.definition.storeSpecificId, failureReason));
